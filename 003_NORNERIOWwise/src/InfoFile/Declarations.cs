@@ -1,0 +1,7 @@
+namespace NORNERIO.Wwise.InfoFile
+{
+    public struct Declarations
+    {
+        public const string SchemaVersion = "";
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace SolvoTra.Core.Secure
+{
+	/// <summary>
+	/// Holds the header object plus the references that write its data blocks.
+	/// </summary>
+	public class Packet<TDataType>
+		where TDataType : class
+	{
+		public TDataType MetaData;
+
+		public List<Referance> Referances = new List<Referance>();
+	}
+}

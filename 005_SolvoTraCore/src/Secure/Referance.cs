@@ -1,0 +1,35 @@
+namespace SolvoTra.Core.Secure
+{
+    internal enum AccelDecelFileContents
+    { 
+        Decel = 0,
+        Idle = 1,
+    }
+
+    /// <summary>
+    /// Read order among dependent references: metadata first, then boundaries, excluded last.
+    /// </summary>
+    public enum BinaryDataPriority
+    {
+        MetaData = 0,
+        Boundary = 1,
+        Excluded = 2
+    }
+
+    public struct Referance
+    {
+        /// <summary>
+        /// Function which will read the referance
+        /// </summary>
+        public ReferanceHandler Handler;
+        /// <summary>
+        /// Priority controls order of reads amount depedent reads
+        /// </summary>
+        public BinaryDataPriority MetaDataPriority;
+    }
+
+    /// <summary>
+    /// Given a position, returns the bytes stored there.
+    /// </summary>
+    public delegate byte[] ReferanceHandler(uint position);
+}

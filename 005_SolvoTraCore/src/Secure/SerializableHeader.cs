@@ -1,0 +1,20 @@
+using SolvoTra.Wrappers;
+
+namespace SolvoTra.Core.Secure
+{
+	public abstract partial class SerializableHeader
+	{
+		protected SerializableHeader()
+		{
+		}
+
+		/// <summary>
+		/// Orders references by their MetaDataPriority value.
+		/// </summary>
+		private static int GetPriority<TDataType>(Referance x)
+			where TDataType : class, ISerialableWrapper
+		{
+			return (int) x.MetaDataPriority;
+		}
+	}
+}

@@ -1,0 +1,500 @@
+using NLog;
+using System;
+using Microsoft.Practices.Unity;
+
+using System.Collections.Generic;
+using SolvoTra.Core.Data;
+using SolvoTra.Core;
+using System.Linq;
+using System.IO;
+
+
+using SolvoTra.Core.Process;
+
+using SolvoTra.Managed;
+
+
+namespace REV.Utility
+{
+  /// <summary>
+  /// Loads a grain file, splits every grain into harmonic and noise parts, then writes an engine
+  /// sound that follows TimeLapse to WaveFileResult.wav beside the input.
+  /// </summary>
+  class RuntimeTest1 : ICommandLineApplication
+  {
+    /// <summary>
+    /// Number of samples at the end of each played grain that blend into the next grain's noise.
+    /// </summary>
+    protected const int kCrossFade = 60;
+    /// <summary>
+    /// Half-width of the window around a centre index that getNextRandom picks from; 1 gives
+    /// centre-1..centre+1.
+    /// </summary>
+    protected const int kRange = 1;
+
+    protected int fundamentalId = 3;    
+    protected int fundamentalNextId = 3;
+    protected int noiseId = 3;
+    protected int noiseIdNext = 3;
+
+    protected int noiseIdCrossfadeProgress;
+
+    protected System.Random random = new System.Random(100);
+
+    [Dependency]
+    public Logger Logger { get; set; }
+
+    [Dependency]
+    public UnityContainer UnityContainer { get; set; }
+
+
+    public string Instructions
+    {
+      get { return ""; }
+    }
+
+    /// <summary>
+    /// Returns 1 when the "file" token is missing or names no existing file, 0 after the result is
+    /// written.
+    /// </summary>
+    public int Run(Dictionary<string, string> tokens)
+    {
+      if (!tokens.ContainsKey("file"))
+      {
+        Logger.Error("No 'file' token for an input partial file.");
+        return 1;
+      }
+
+      string filename = tokens["file"];
+      if (!File.Exists(filename))
+      {
+        Logger.Error("file " + filename + " does not exist");
+        return 1;
+      }
+
+      PartialDoc = SolvoTra.Core.Data.PartialDocument.OpenPartialDocument(filename);
+      SampleRate = PartialDoc.Ramp.SampleingRate;
+      WindowSize = Constants.KDefaultWindowSize;
+
+      EngineContent = ExtractFundamentals();
+      float[] wave = GenerateLoop();
+
+      var directory = Path.GetDirectoryName(PartialDoc.FileName);
+      // The result is written at the document's own sample rate, truncated to int.
+      var outputWaveFile = WaveFile.CreateWave(new Wave.WaveData("", new float[][] { wave }, (int)SampleRate));
+      var outputWaveFilename = directory + @"\WaveFileResult.wav";
+      // The old result is deleted first so that WriteWaveFile always starts from a fresh file.
+      if (File.Exists(outputWaveFilename))
+      {
+        File.Delete(outputWaveFilename);
+      }
+      outputWaveFile.WriteWaveFile(outputWaveFilename);
+
+      return 0;
+    }
+
+    protected PartialDocument PartialDoc { get; set; }
+
+    public struct EngineData
+    {
+      public Grain Grain;
+      public float[] Noise;
+      public float[] Fundamental;
+    }
+
+    protected virtual List<EngineData> ExtractFundamentals()
+    {
+      // Width of one FFT bin in Hz; for example 44100 Hz with a 2048 window gives 44100 / 2 / 1024
+      // = about 21.5 Hz.
+      float frequencyResolution = SampleRate / 2 / (WindowSize / 2f);
+      var contents = new List<EngineData>();
+      foreach (var grain in PartialDoc.Ramp.Grains)
+      {
+        // Only channel 0 is analysed.
+        float[] pattern = PartialDoc.WaveData.MultiChannelData[0].Skip(grain.StartIndex).Take(grain.Size).ToArray();
+
+        var baseFileName = Path.GetDirectoryName(PartialDoc.FileName) + "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName) +
+          "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName);
+
+        // One grain is taken as one period, so its length sets the pitch; for example 441 samples
+        // at 44100 Hz is 100 Hz.
+        var grainFrequency = (float)SampleRate / pattern.Length;
+
+        // The grain is repeated to fill the whole window so that the FFT sees a periodic signal; a
+        // grain longer than the window is cut off.
+        var paddedPattern = new float[WindowSize];
+        for (int i = 0; i < WindowSize; i++)
+        {
+          paddedPattern[i] = pattern[i % pattern.Length];
+        }
+
+        float[] signal = paddedPattern.Clone() as float[];
+
+
+        SaveWaveFile(baseFileName, "Wind", signal);
+
+        Complex[] spectrum;
+        if (!FFT.Forward(signal, out spectrum, WindowSize)) {
+          throw new Exception("Failed to analyse spectrum");
+        }
+
+        Complex[] fundamental = new Complex[spectrum.Length];
+        // Takes harmonics 1 to 23, or stops sooner at the first one above Nyquist; each harmonic
+        // keeps its own bin plus two bins on each side.
+        for (int i = 1; i < 24; i++)
+        {
+          var currentGrainFrequency = grainFrequency * i;
+          var index = (int)Math.Round(currentGrainFrequency / frequencyResolution, MidpointRounding.AwayFromZero);
+          if (index > WindowSize / 2)
+          {
+            break;
+          }
+
+          // Writing to index + 2 needs the spectrum to hold at least WindowSize / 2 + 3 bins when
+          // a harmonic falls right at Nyquist.
+          for (int j = -2; j <= 2; j++)
+          {
+            fundamental[index + j] = spectrum[index + j];
+          }
+        }
+
+        float[] fundamentalWave;
+        FFT.Backwards(fundamental, out fundamentalWave, spectrum.Length * 2);
+
+        // Whatever the harmonic bins did not take becomes the noise part, so the two parts add
+        // back up to the spectrum.
+        Complex[] noise = new Complex[spectrum.Length];
+        for (int i = 0; i < spectrum.Length; i++)
+        {
+          noise[i] = spectrum[i] - fundamental[i];
+        }
+
+        float[] noiseWave;
+        FFT.Backwards(noise, out noiseWave, spectrum.Length * 2);
+
+        var data = new EngineData();
+
+        data.Fundamental = fundamentalWave.Take(pattern.Length).ToArray();
+        // The noise is read from half a window in, not from the start as the fundamental is; both
+        // are cut to one grain length.
+        data.Noise = noiseWave.Skip(WindowSize / 2).Take(pattern.Length).ToArray();
+        data.Grain = grain;
+        SaveWaveFile(baseFileName, "Fund", data.Fundamental);
+        SaveWaveFile(baseFileName, "Noise", data.Noise);
+        contents.Add(data);
+      }
+
+      return contents;
+    }
+
+
+    protected float SampleRate { get; set; }
+    protected int WindowSize { get; set; }
+
+    protected float TargetFrequency { get; set; }
+    protected float CurrentFrequency { get; set; }
+
+    protected List<EngineData> EngineContent { get; set; }
+
+    /// <summary>
+    /// Pitch curve as (time in seconds, frequency) points; the frequency is linearly interpolated
+    /// between neighbours, and the curve ends after the last point.
+    /// </summary>
+    protected List<Tuple<float, float>> TimeLapse =
+      new List<Tuple<float, float>>
+        {
+          new Tuple<float, float>(0.1f,20),
+          new Tuple<float, float>(0.2f,30),
+          new Tuple<float, float>(5.2f,30),
+          new Tuple<float, float>(10.3f,40),
+          new Tuple<float, float>(10.4f,50),
+          new Tuple<float, float>(15.4f,50),
+        };
+    private int currentIndex;
+    protected float currentTime;
+
+
+    protected int getNextRandom(int previous, int centre, int range)
+    {
+      // Picks uniformly from centre-range..centre+range but never repeats previous; a negative
+      // result is clamped to 0, so the clamped value can still equal previous.
+      int next = random.Next() % (range * 2 + 1) + centre - range;
+      while (next == previous)
+      {
+        next = random.Next() % (range * 2 + 1) + centre - range;
+      }
+
+      if (next < 0) next = 0;
+      return next;
+    }
+
+    /// <summary>
+    /// Moves the clock on by delta and interpolates the curve; returns false once the time passes
+    /// the last point. For example at 5.2 + 2.55 s, halfway from (5.2,30) to (10.3,40), the result
+    /// is 35.
+    /// </summary>
+    bool GetNextFrequency(float delta, out float frequency)
+    {
+      frequency = 0;
+      if (currentIndex >= TimeLapse.Count - 1)
+      {
+        return false;
+      }
+
+      currentTime += delta;
+      var previous = TimeLapse[currentIndex];
+      var next = TimeLapse[currentIndex + 1];
+      // The loop can skip several points when delta is large.
+      while (next.Item1 < currentTime)
+      {
+        currentIndex++;
+        if (currentIndex >= TimeLapse.Count - 1)
+        {
+          return false;
+        }
+
+        previous = TimeLapse[currentIndex];
+        next = TimeLapse[currentIndex + 1];
+      }
+
+      var progress = (currentTime - previous.Item1) / (next.Item1 - previous.Item1);
+      frequency = (next.Item2 - previous.Item2) * progress + previous.Item2;
+      return true;
+    }
+
+    protected virtual float[] GenerateLoop()
+    {
+      var pattern = new List<float>();
+
+      var first = TimeLapse[0];
+      TargetFrequency = first.Item2;
+
+
+      int sampleCount = 0;
+
+
+      // Starts on the first grain whose pitch is above the first curve value.
+      fundamentalId = IndexOfFrequency(TargetFrequency);
+      CurrentFrequency = TargetFrequency;
+      var firstFundamental = PlayGrain();
+      pattern.AddRange(firstFundamental);
+      sampleCount = firstFundamental.Length;
+
+      float currentTime = sampleCount / (float)SampleRate;
+
+      float frequency;
+      // Each call is given the length of the last segment in seconds, so the clock runs in step
+      // with the samples produced.
+      while (GetNextFrequency(currentTime, out frequency))
+      {
+        TargetFrequency = frequency;
+
+        var currentFundamental = PlayGrain();
+        pattern.AddRange(currentFundamental);
+        sampleCount = currentFundamental.Length;
+
+        currentTime = sampleCount / (float)SampleRate;
+      }
+
+      return pattern.ToArray();
+    }
+
+    /// <summary>
+    /// Moves a fifth of the way to the target per call; for example 20 towards 30 gives 22, which
+    /// smooths out pitch jumps.
+    /// </summary>
+    protected float GetNextFrequency(float current, float target)
+    {
+      var dif = target - current;
+
+      return current + dif / 5;
+    }
+
+    /// <summary>
+    /// Builds one segment as long as the current fundamental grain from resampled noise, and blends
+    /// its last kCrossFade samples into the next grain's noise.
+    /// </summary>
+    protected virtual float[] PlayGrain()
+    {
+      var fundamental = EngineContent[fundamentalId];
+      var resampledNoise = RePitching.Process(EngineContent[noiseId].Noise, fundamental.Fundamental.Length);
+      var waveSegment = new float[fundamental.Fundamental.Length];
+
+      for (int i = 0; i < fundamental.Fundamental.Length - kCrossFade; i++)
+      {
+        waveSegment[i] = resampledNoise[i];
+      }
+
+      var fundamentalProgress = fundamental.Grain.SizeFrequency;
+      var nextFundamentalProgress = GetNextFrequency(fundamentalProgress, TargetFrequency);
+      var nextFundamentalId = IndexOfFrequency(nextFundamentalProgress);
+      var nextNoiseId = getNextRandom(noiseId, nextFundamentalId, kRange);
+
+      var nextFundamentalNoise = EngineContent[nextFundamentalId].Fundamental;
+      // Takes the noise at nextNoiseId - 1, while noiseId keeps nextNoiseId unshifted.
+      var nextNoise = EngineContent[nextNoiseId - 1].Noise;
+
+      nextFundamentalNoise = RePitching.Process(nextFundamentalNoise, fundamental.Fundamental.Length);
+      nextNoise = RePitching.Process(nextNoise, fundamental.Fundamental.Length);
+
+      var startIndex = fundamental.Fundamental.Length - kCrossFade;
+      for (int i = 0; i < kCrossFade; i++)
+      {
+        // Linear blend; for example at i = 30 of 60 each noise gets half.
+        var progress = (float)i / kCrossFade;
+        var invProgress = 1 - progress;
+
+
+        var fundPart = progress;
+        var noisePart = invProgress;
+
+        var partial = resampledNoise[startIndex + i] * noisePart;
+        var nextNoisePart = nextNoise[startIndex + i] * fundPart;
+
+        waveSegment[startIndex + i] = partial + nextNoisePart;
+      }
+
+      fundamentalId = nextFundamentalId;
+      noiseId = nextNoiseId;
+
+      return waveSegment;
+    }
+
+
+
+    /// <summary>
+    /// Returns the first grain whose pitch (SampleRate / length) is above frequency, or -1 when
+    /// none is, so grains are taken to be in rising pitch order.
+    /// </summary>
+    protected int IndexOfFrequency(float frequency)
+    {
+      int i = 0;
+      foreach (var data in EngineContent)
+      {
+        // Pitch comes from the fundamental's length, which equals the grain length.
+        var currentFreq = SampleRate / data.Fundamental.Length;
+        if (currentFreq > frequency)
+        {
+          return i;
+        }
+
+        i++;
+      }
+      return -1;
+    }
+
+    protected void SaveWaveFile(string fileNameWithoutExtension, string append, float[] data)
+    {
+      var file = WaveFile.CreateWave(new Wave.WaveData(fileNameWithoutExtension, new float[][] { data }, (int)SampleRate));
+      file.WriteWaveFile(fileNameWithoutExtension + "-" + append + ".wav");
+    }
+  }
+
+  /// <summary>
+  /// Plays every extracted fundamental once, in order.
+  /// </summary>
+  class RuntimeTest2 : RuntimeTest1
+  {
+    protected override float[] GenerateLoop()
+    {
+      var pattern = new List<float>();
+      foreach (var data in EngineContent)
+      {
+        pattern.AddRange(data.Fundamental);
+      }
+
+      return pattern.ToArray();
+    }
+  }
+
+  /// <summary>
+  /// Runs peak interpolation on a synthetic 100 Hz cosine; it returns no grains, so GenerateLoop
+  /// has to work on EngineContent as set elsewhere.
+  /// </summary>
+  class RuntimeTest3 : RuntimeTest1
+  {
+    protected override List<EngineData> ExtractFundamentals()
+    {
+      var signal = new float[WindowSize];
+
+      var phase = random.NextDouble() * Math.PI * 2;
+      phase = Math.PI;
+      Console.WriteLine("Phase: " + phase);
+
+      var frequency = 100f;
+      // Number of cycles in one window; for example 2048 samples at 44100 Hz with 100 Hz gives
+      // about 4.64.
+      var normalisedFrequency = WindowSize / ((float)SampleRate / frequency);
+      for (int i = 0; i < WindowSize; i++)
+      {
+        var progress = i / (double)WindowSize;
+        signal[i] = (float)Math.Cos(phase + progress * (Math.PI * 2) * normalisedFrequency - Math.PI / 4);
+      }
+
+      Complex[] spectrum;
+      FFT.Forward(signal, out spectrum, WindowSize);
+
+      // Bins per Hz; multiplied by the frequency it gives the bin of the peak.
+      float grainFrequency = WindowSize / SampleRate;
+      var index = (int)Math.Round(grainFrequency * frequency);
+
+      Spectrum.ParabolicPeakInterpolation(index, spectrum, SampleRate, WindowSize);
+
+      return null;
+    }
+
+    protected override float[] GenerateLoop()
+    {
+      var pattern = new List<float>();
+      var testGrain = EngineContent[300];
+      for (int i = 0; i < 100; i++)
+      {
+        pattern.AddRange(testGrain.Fundamental);
+      }
+
+      return pattern.ToArray();
+    }
+  }
+
+  /// <summary>
+  /// Same as RuntimeTest3, but with an 800 Hz cosine at a fixed 44100 Hz and a fixed peak bin.
+  /// </summary>
+  class RuntimeTest4 : RuntimeTest1
+  {
+    protected override List<EngineData> ExtractFundamentals()
+    {
+      var signal = new float[WindowSize];
+
+      var phase = random.NextDouble() * Math.PI * 2;
+      phase = Math.PI;
+      Console.WriteLine("Phase: " + phase);
+
+      var frequency = 800f;
+      var normalisedFrequency = WindowSize / (44100f / frequency);
+      for (int i = 0; i < WindowSize; i++)
+      {
+        var progress = i / (double)WindowSize;
+        signal[i] = (float)Math.Cos(phase + progress * (Math.PI * 2) * normalisedFrequency - Math.PI / 4);
+      }
+
+      Complex[] spectrum;
+      FFT.Forward(signal, out spectrum, WindowSize);
+
+      Spectrum.ParabolicPeakInterpolation(297, spectrum, SampleRate, WindowSize);
+
+      return null;
+    }
+
+    protected override float[] GenerateLoop()
+    {
+      var pattern = new List<float>();
+      var testGrain = EngineContent[300];
+      for (int i = 0; i < 100; i++)
+      {
+        pattern.AddRange(testGrain.Fundamental);
+      }
+
+      return pattern.ToArray();
+    }
+  }
+}

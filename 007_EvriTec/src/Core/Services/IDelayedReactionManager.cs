@@ -1,0 +1,7 @@
+namespace EvriTec.Core.Services
+{
+    public interface IDelayedReactionManager
+    {
+        void OnRegisterNotifcationCallback(object sender, DelayMessage message, bool replace=false);
+    }
+}
