@@ -4,7 +4,7 @@ using System.IO;
 using SolvoTra.Core;
 using SolvoTra.Core.Data;
 using SolvoTra.Core.Wave;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace REV.Utility

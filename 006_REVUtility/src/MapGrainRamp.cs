@@ -9,7 +9,7 @@ using SolvoTra.Core;
 using SolvoTra.Core.Data;
 using SolvoTra.Core.Process;
 using SolvoTra.Core.Wave;
-using Microsoft.Practices.Unity;
+using Unity;
 using REV.Core.Diagnostics;
 using NLog;
 #endregion

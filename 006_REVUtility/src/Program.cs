@@ -5,7 +5,7 @@ namespace REV.Utility
 
     using SolvoTra.Managed;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

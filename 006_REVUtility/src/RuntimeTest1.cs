@@ -1,6 +1,6 @@
 using NLog;
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using System.Collections.Generic;
 using SolvoTra.Core.Data;

@@ -1,5 +1,5 @@
 using NLog;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using SolvoTra.Core.Data;
 using SolvoTra.Core;

@@ -2,7 +2,7 @@ namespace REV.Utility
 {
     using System.Collections.Generic;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

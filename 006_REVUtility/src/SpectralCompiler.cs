@@ -7,7 +7,7 @@ namespace REV.Utility
     using SolvoTra.Core.Data;
     using SolvoTra.Core.Wave;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
     

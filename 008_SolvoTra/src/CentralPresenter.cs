@@ -20,7 +20,7 @@ using SolvoTra.Core.Wave;
 using SolvoTra.Process;
 using SolvoTra.Wrappers;
 using SolvoTra.Drivers;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using EvriTec.Core;
 

@@ -9,7 +9,7 @@ using SolvoTra.Forms.OpenDialog;
 using SolvoTra.Presenter;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using EvriTec.Core;
 using EvriTec.Core.Services;

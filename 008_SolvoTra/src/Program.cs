@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using SolvoTra.Process;
-using Microsoft.Practices.Unity;
+using Unity;
 using REV.Interface;
 using REV.UI;
 using Application=System.Windows.Forms.Application;

@@ -7,7 +7,7 @@ using DevExpress.XtraEditors;
 
 using EvriTec.Core.Services;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using REV.Interface;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using DevExpress.XtraEditors;
 

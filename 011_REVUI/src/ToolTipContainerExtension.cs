@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.ObjectBuilder;
 
 namespace REV.UI

@@ -1,7 +1,7 @@
 using SolvoTra.Core.Data;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTab;
-using Microsoft.Practices.Unity;
+using Unity;
 using EvriTec.Core;
 using REV.Interface;
 using REV.UI;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DevExpress.Utils;
-using Microsoft.Practices.Unity;
+using Unity;
 using EvriTec.Core;
 using EvriTec.Core.Services;
 using EvriTec.UI.Core;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SolvoTra.Core.Data;
 using SolvoTra.Core.Wave;
 using SolvoTra.Process;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace SolvoTra.Core.Process

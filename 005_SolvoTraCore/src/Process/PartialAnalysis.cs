@@ -5,7 +5,7 @@ using SolvoTra.Core.Wave;
 using SolvoTra.Managed;
 using SolvoTra.Core.Data;
 using NLog;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;

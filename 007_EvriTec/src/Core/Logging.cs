@@ -1,5 +1,5 @@
 using NLog;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog.Targets.Wrappers;
 using System.Windows.Forms;
 using NLog.Targets;

@@ -1,7 +1,7 @@
 using System;
 using System.Data.Objects;
 using System.Data.Objects.DataClasses;
-using Microsoft.Practices.Unity;
+using Unity;
 using EvriTec.Core.Services;
 
 namespace EvriTec.Db

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using SolvoTra.Core.Data;
 using SolvoTra.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using EvriTec.Core.Services;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using SolvoTra.Core.Process;
 using SolvoTra.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using EvriTec.Core.Services;
 

@@ -11,7 +11,7 @@ using SolvoTra.Data.Messages;
 using SolvoTra.Forms.UserControls;
 using SolvoTra.Process;
 using SolvoTra.Wrappers;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using EvriTec.Core.Services;
 using REV.Interface;

@@ -1,7 +1,7 @@
 using System;
 
 
-using Microsoft.Practices.Unity;
+using Unity;
 using EvriTec.Core;
 using EvriTec.Core.Services;
 using SolvoTra.Data.Messages;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace EvriTec.Core.Services
 {
