@@ -8,31 +8,31 @@ using REVManagedWWise;
 
 internal static partial class Module1
 {
-    private const uint PluginSize = 84u;
-    private const int PropertySetOffset = 24;
-    private const int ObjectMediaOffset = 28;
-    private const int ObjectStoreOffset = 32;
-    private const int ViewOffset = 36;
-    private const int ModelPlayerOffset = 40;
-    private const int EngineSimOffset = 44;
-    private const int AccelDecelOffset = 48;
-    private const int ModelOffset = 52;
-    private const int DelegateHandlerOffset = 56;
-    private const int MediaConverterOffset = 60;
-    private const int PendingResetOffset = 72;
-    private const int PendingResetValueOffset = 76;
-    private const int StateFlagOffset = 80;
-    private const int ConverterHandleOffset = 8;
+    // Pointer and handle slots are IntPtr.Size wide (the 32-bit layout's 4-byte slots), so they do
+    // not overlap under a 64-bit runtime.
+    internal static readonly uint PluginSize = (uint)(18 * IntPtr.Size + 12);
+    internal static readonly int PropertySetOffset = 6 * IntPtr.Size;
+    internal static readonly int ObjectMediaOffset = 7 * IntPtr.Size;
+    internal static readonly int ObjectStoreOffset = 8 * IntPtr.Size;
+    internal static readonly int ViewOffset = 9 * IntPtr.Size;
+    internal static readonly int ModelPlayerOffset = 10 * IntPtr.Size;
+    internal static readonly int EngineSimOffset = 11 * IntPtr.Size;
+    internal static readonly int AccelDecelOffset = 12 * IntPtr.Size;
+    internal static readonly int ModelOffset = 13 * IntPtr.Size;
+    internal static readonly int DelegateHandlerOffset = 14 * IntPtr.Size;
+    internal static readonly int MediaConverterOffset = 15 * IntPtr.Size;
+    internal static readonly int PendingResetOffset = 18 * IntPtr.Size;
+    internal static readonly int PendingResetValueOffset = PendingResetOffset + 4;
+    internal static readonly int StateFlagOffset = PendingResetOffset + 8;
+    internal static readonly int ConverterHandleOffset = 2 * IntPtr.Size;
     private const int EngineControlDataSize = 68;
     private const uint DefaultSampleRate = 48000u;
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* AllocateMemory(uint size);
+    internal static unsafe partial void* AllocateMemory(uint size);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void DeleteMemory(void* memory);
+    internal static unsafe partial void DeleteMemory(void* memory);
 
     [DllImport("msvcr100.dll", EntryPoint = "malloc", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
@@ -58,29 +58,23 @@ internal static partial class Module1
     [SuppressUnmanagedCodeSecurity]
     private static extern unsafe int EnableWindow(WindowHandle* window, int enable);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe SolvoTra.PhysicsSimulator* InitPhysicsSimulator(SolvoTra.PhysicsSimulator* simulator);
+    internal static unsafe partial SolvoTra.PhysicsSimulator* InitPhysicsSimulator(SolvoTra.PhysicsSimulator* simulator);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void ApplyPhysicsControl(SolvoTra.PhysicsSimulator* simulator, SolvoTra.VehiclePhysicsControlData* controlData);
+    internal static unsafe partial void ApplyPhysicsControl(SolvoTra.PhysicsSimulator* simulator, SolvoTra.VehiclePhysicsControlData* controlData);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern float GetPhysicsValue();
+    internal static partial float GetPhysicsValue();
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void SetThrottleLoad(float throttle, float brake);
+    internal static partial void SetThrottleLoad(float throttle, float brake);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void SetPlaybackMethod(ePlaybackMethod method);
+    internal static partial void SetPlaybackMethod(ePlaybackMethod method);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void SetRpmLoad(float rpm, float load);
+    internal static partial void SetRpmLoad(float rpm, float load);
 
     internal static unsafe IPluginBase* CreatePlugin(ushort in_usCompanyID, ushort in_usPluginID)
     {
@@ -88,8 +82,8 @@ internal static partial class Module1
         // unavailable plugin, returns null so the host can try other factories.
         if (PluginAvailable && in_usCompanyID == CompanyId && in_usPluginID == PluginId)
         {
-            // PluginSize (84) must cover every field offset below; the highest, StateFlagOffset,
-            // is 80, leaving one 4-byte slot.
+            // PluginSize (84 with 4-byte pointers) must cover every field offset below; the
+            // highest, StateFlagOffset, is 80, leaving one 4-byte slot.
             REVModelPlayerPlugin* memory = (REVModelPlayerPlugin*)AllocateMemory(PluginSize);
             // The flag is set only after ConstructPlugin returns, so an exception during
             // construction frees the raw block in finally and the caller never sees a half-built
@@ -371,7 +365,7 @@ internal static partial class Module1
     {
         // The playback method is switched before the values are sent, so the RPM and load are read
         // under direct-input mode.
-        SetPlaybackMethod(ePlaybackMethod.RpmLoad);
+        SetPlaybackMethod(ePlaybackMethod.SAMPLETOTRACKRPMLOAD);
         SetRpmLoad(RPM, load);
     }
 
@@ -381,14 +375,14 @@ internal static partial class Module1
         // SetThrottleBrake choosing a mode.
         if (!enabled)
         {
-            SetPlaybackMethod(ePlaybackMethod.Disabled);
+            SetPlaybackMethod(ePlaybackMethod.NONE);
         }
     }
 
     internal static unsafe void SetThrottleBrake(REVModelPlayerPlugin* s, float throttle, float lBreak)
     {
         // Pedal input switches to the physics mode, replacing any direct RPM/load input.
-        SetPlaybackMethod(ePlaybackMethod.Physics);
+        SetPlaybackMethod(ePlaybackMethod.SAMPLETOTRACKACCELDECEL);
         SetThrottleLoad(throttle, lBreak);
     }
 

@@ -10,7 +10,6 @@ using SolvoTra.Core.Data;
 using SolvoTra.Core.Process;
 using SolvoTra.Core.Wave;
 using Unity;
-using REV.Core.Diagnostics;
 using NLog;
 #endregion
 

@@ -60,7 +60,7 @@ namespace REV.Utility
                 Unity.UnityContainer.RegisterType(
                     typeof(ICommandLineApplication), typeof(SpectralCompiler), "compileloop");
                 Unity.UnityContainer.RegisterType(
-                    typeof(ICommandLineApplication), typeof(PartialDump), "partialDump");
+                    typeof(ICommandLineApplication), typeof(DumpWave), "partialDump");
                 Unity.UnityContainer.RegisterType(
                     typeof(ICommandLineApplication), typeof(PartialTest), "partialTest");
                 Unity.UnityContainer.RegisterType(
@@ -90,6 +90,8 @@ namespace REV.Utility
                     typeof(ICommandLineApplication), typeof(ChirpZTest), "chirpZTest");
                 Unity.UnityContainer.RegisterType(
                     typeof(ICommandLineApplication), typeof(Remapper), "remapper");
+                Unity.UnityContainer.RegisterType(
+                    typeof(ICommandLineApplication), typeof(MapGrainRamp), "mapgrainramp");
                 ICommandLineApplication app = null;
                 try
                 {

@@ -73,6 +73,8 @@ namespace REV.Utility
       }
 
       PartialDoc = SolvoTra.Core.Data.PartialDocument.OpenPartialDocument(filename);
+      // The debug waves are written into a folder named after the partial file, made here.
+      Directory.CreateDirectory(Path.GetDirectoryName(PartialDoc.FileName) + "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName));
       SampleRate = PartialDoc.Ramp.SampleingRate;
       WindowSize = Constants.KDefaultWindowSize;
 
@@ -81,7 +83,7 @@ namespace REV.Utility
 
       var directory = Path.GetDirectoryName(PartialDoc.FileName);
       // The result is written at the document's own sample rate, truncated to int.
-      var outputWaveFile = WaveFile.CreateWave(new Wave.WaveData("", new float[][] { wave }, (int)SampleRate));
+      var outputWaveFile = SolvoTra.Core.WaveFile.CreateWave(new SolvoTra.Core.Wave.WaveData("", new float[][] { wave }, (int)SampleRate));
       var outputWaveFilename = directory + @"\WaveFileResult.wav";
       // The old result is deleted first so that WriteWaveFile always starts from a fresh file.
       if (File.Exists(outputWaveFilename))
@@ -331,8 +333,7 @@ namespace REV.Utility
       var nextNoiseId = getNextRandom(noiseId, nextFundamentalId, kRange);
 
       var nextFundamentalNoise = EngineContent[nextFundamentalId].Fundamental;
-      // Takes the noise at nextNoiseId - 1, while noiseId keeps nextNoiseId unshifted.
-      var nextNoise = EngineContent[nextNoiseId - 1].Noise;
+      var nextNoise = EngineContent[nextNoiseId].Noise;
 
       nextFundamentalNoise = RePitching.Process(nextFundamentalNoise, fundamental.Fundamental.Length);
       nextNoise = RePitching.Process(nextNoise, fundamental.Fundamental.Length);
@@ -385,7 +386,7 @@ namespace REV.Utility
 
     protected void SaveWaveFile(string fileNameWithoutExtension, string append, float[] data)
     {
-      var file = WaveFile.CreateWave(new Wave.WaveData(fileNameWithoutExtension, new float[][] { data }, (int)SampleRate));
+      var file = SolvoTra.Core.WaveFile.CreateWave(new SolvoTra.Core.Wave.WaveData(fileNameWithoutExtension, new float[][] { data }, (int)SampleRate));
       file.WriteWaveFile(fileNameWithoutExtension + "-" + append + ".wav");
     }
   }

@@ -78,8 +78,8 @@ namespace REV.Utility
             this.CurrentFrequency = this.GetNextFrequency(this.CurrentFrequency, this.TargetFrequency);
             var currentIndex = this.IndexOfFrequency(this.CurrentFrequency);
 
-            this.fundamentalId = this.getNextRandom(this.fundamentalId, currentIndex);
-            this.noiseId = this.getNextRandom(this.noiseId, currentIndex);
+            this.fundamentalId = this.getNextRandom(this.fundamentalId, currentIndex, kRange);
+            this.noiseId = this.getNextRandom(this.noiseId, currentIndex, kRange);
 
             var targetFundamental = RePitching.Process(this.EngineContent[this.fundamentalId].Fundamental, size);
             var targetNoise = RePitching.Process(this.EngineContent[this.noiseId].Noise, size);

@@ -21,6 +21,7 @@ using SolvoTra.Process;
 using SolvoTra.Wrappers;
 using SolvoTra.Drivers;
 using Unity;
+using Unity.Lifetime;
 
 using EvriTec.Core;
 
@@ -33,7 +34,7 @@ namespace SolvoTra
     public class CentralPresenter : ApplicationContext, ICentralPresenter
     {
         private ProgressBarForm mProgressBar;
-        private PartialAnalysis mAnalysis;
+        private SolvoTra.Core.Process.PartialAnalysis mAnalysis;
         private float Percentage = 0;
         private float CrossFade = 0;
         private string openModelOnStartup = null;
@@ -116,12 +117,12 @@ namespace SolvoTra
             if (newSlice == null)
             {
                 PartialDocument.Harmonics = null;
-                PartialDisplay.RePaint(eUpdateLayer.Pretracking);
+                PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
                 return;
             }
             PartialDocument.Harmonics = newSlice;
             PartialDisplay.DisplayPretrackingPopup();
-            PartialDisplay.RePaint(eUpdateLayer.Pretracking);
+            PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
         }
         
         public void ManuallySelectFundamental(float absoluteTime, float freq, int harmonicIndex)
@@ -134,7 +135,7 @@ namespace SolvoTra
 
             PartialDisplay.DisplayPretrackingPopup();
 
-            PartialDisplay.RePaint(eUpdateLayer.Pretracking);
+            PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
         }
 
         public void ShiftFundamental(int i)
@@ -150,7 +151,7 @@ namespace SolvoTra
             }
             HarmonicSlice newSlice = HarmonicAnalysis.Analyse(PartialDocument, PartialDocument.Harmonics.Time, freq * 8, 8);
             PartialDocument.Harmonics = newSlice;
-            PartialDisplay.RePaint(eUpdateLayer.Pretracking);
+            PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
             PartialDisplay.DisplayPretrackingPopup();
         }
 
@@ -161,7 +162,7 @@ namespace SolvoTra
         public void OnNewDocument(string waveFileName, int windowSize)
         {
             StopSynth();
-            mAnalysis = UnityContainer.Resolve<PartialAnalysis>();
+            mAnalysis = UnityContainer.Resolve<SolvoTra.Core.Process.PartialAnalysis>();
             mProgressBar = UnityContainer.Resolve<ProgressBarForm>();
             mProgressBar.OnCancel += mProgressBar_OnCancel;
             mProgressBar.CanCancel = true;
@@ -269,7 +270,7 @@ namespace SolvoTra
                     AbsoluteTime = AbsoluteTime,
                     LeftMarker = true
                 });
-                PartialDisplay.RePaint(eUpdateLayer.Marker);
+                PartialDisplay.RePaint(eUpdateLayer.Markers);
             }
         }
 
@@ -488,7 +489,7 @@ namespace SolvoTra
                         index = Synth.Serializer.AdjustedGrains.Count - 1 - Synth.ControlData.GrainWidth;
                     }
 
-                    int nextIndex = incrementType == IncrementType.Increment ? index + 1 : index - 1;
+                    int nextIndex = incrementType == IncrementType.Increase ? index + 1 : index - 1;
 
                     if (Synth.Serializer.AdjustedGrains.Count <= nextIndex)
                     {
@@ -545,8 +546,8 @@ namespace SolvoTra
                 AbsoluteTime = AbsoluteTime,
                 LeftMarker = leftMarker
             });
-            PartialDisplay.RePaint(eUpdateLayer.Marker);
-            PartialDisplay.RePaint(eUpdateLayer.Ramp); //idk why but we need to call this so we get the ramp markers. 
+            PartialDisplay.RePaint(eUpdateLayer.Markers);
+            PartialDisplay.RePaint(eUpdateLayer.GranularTrack); //idk why but we need to call this so we get the ramp markers. 
         }
         
         public void OnMainDialogShown()
@@ -606,7 +607,7 @@ namespace SolvoTra
             }
 
             PartialDocument.Ramp = null;
-            PartialDisplay.RePaint(eUpdateLayer.Ramp);
+            PartialDisplay.RePaint(eUpdateLayer.GranularTrack);
         }
 
         public void OnGranularDecomp()
@@ -707,7 +708,7 @@ namespace SolvoTra
             PartialDocument.Boundaries[0] = ramp.StartTime / PartialDocument.Duration;
             PartialDocument.Boundaries[1] = ramp.EndTime / PartialDocument.Duration;
 
-            PartialDisplay.RePaint(eUpdateLayer.Ramp);
+            PartialDisplay.RePaint(eUpdateLayer.GranularTrack);
 
             if (Settings.AutostartSynthAfterDecomp)
             {
@@ -831,7 +832,7 @@ namespace SolvoTra
                 Synth = null;
                 Logger.LogException(LogLevel.Error, "Failed to start Synth.", e);
             }
-            PartialDisplay.RePaint(eUpdateLayer.Grains);
+            PartialDisplay.RePaint(eUpdateLayer.HighlingedGrain);
             mProgressBar.ShowDialog(MainDialog);
         }
 
@@ -887,14 +888,14 @@ namespace SolvoTra
             if (PartialDocument != null)
             {
                 PartialDocument.Harmonics = null;
-                PartialDisplay.RePaint(eUpdateLayer.Pretracking);
+                PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
             }
         }
 
         public void DeleteGrain(Grain grain)
         {
             grain.Deleted = true;
-            MainDialog.PartialDisplay.RePaint(eUpdateLayer.Ramp); //So we can update with new 0 audio.
+            MainDialog.PartialDisplay.RePaint(eUpdateLayer.GranularTrack); //So we can update with new 0 audio.
         }
 
         private void OnChangeGrainPhase(object sender, ChangeGrainPhase message)
@@ -907,7 +908,7 @@ namespace SolvoTra
             }
             GrainPhase.AdjustGrainPhase(PartialDocument.Ramp, PartialDocument.Properties.GrainPhase, message.Phase);
             PartialDocument.Properties.GrainPhase = message.Phase;
-            MainDialog.PartialDisplay.RePaint(eUpdateLayer.Ramp);
+            MainDialog.PartialDisplay.RePaint(eUpdateLayer.GranularTrack);
             MainDialog.SpectrumPhaseView.RedrawWaveForm();
         }
 
@@ -965,7 +966,7 @@ namespace SolvoTra
                     var skip = all.Skip(grain.StartIndex);
                     var take = skip.Take(grain.Size);
                     var array = take.ToArray();
-                    var wavFile = WaveFile.CreateWave(new WaveData("", new float[][] { array }, PartialDocument.Ramp.SampleingRate));
+                    var wavFile = SolvoTra.Core.WaveFile.CreateWave(new WaveData("", new float[][] { array }, PartialDocument.Ramp.SampleingRate));
                     wavFile.WriteWaveFile(grainFileName);
                     i++;
                 }

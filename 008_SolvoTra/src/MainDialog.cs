@@ -49,7 +49,7 @@ namespace SolvoTra
         public INotificationManager NotificationManager { get; set; }
 
         [Dependency]
-        public ToolTipHelper ToolTipHelper { get; set; }
+        public REV.UI.ToolTipHelper ToolTipHelper { get; set; }
 
         [Dependency]
         public ReleaseConfig ReleaseConfig { get; set; }
@@ -256,7 +256,7 @@ namespace SolvoTra
             {
                 if (xtraTabControlModel2.SelectedTabPage == xtraTabPageAnalysis)
                 {
-                    return CurrentView.Analysis;
+                    return CurrentView.Partials;
                 }
 
                 if (xtraTabControlModel2.SelectedTabPage == xtraTabPageModel)
@@ -269,7 +269,7 @@ namespace SolvoTra
                     return CurrentView.Simulation;
                 }
 
-                return CurrentView.Analysis;
+                return CurrentView.Partials;
             }
         }
 
@@ -370,12 +370,12 @@ namespace SolvoTra
 
         private void trackBarControlMaxPartial_EditValueChanged(object sender, System.EventArgs e)
         {
-            PartialDisplay.RePaint(eUpdateLayer.Display);
+            PartialDisplay.RePaint(eUpdateLayer.Everything);
         }
 
         private void trackBarControlMinPartial_EditValueChanged(object sender, System.EventArgs e)
         {
-            PartialDisplay.RePaint(eUpdateLayer.Display);
+            PartialDisplay.RePaint(eUpdateLayer.Everything);
         }
 
         /// <summary>
@@ -517,7 +517,7 @@ namespace SolvoTra
 
             if (File.Exists(pdfDocument))
             {
-                Process.Start(pdfDocument);
+                System.Diagnostics.Process.Start(pdfDocument);
             }
             else
             {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using SolvoTra.Process;
 using Unity;
+using Unity.Lifetime;
 using REV.Interface;
 using REV.UI;
 using Application=System.Windows.Forms.Application;

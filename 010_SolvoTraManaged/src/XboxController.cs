@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace SolvoTra.Managed
 {
     // XBOX 360 Controller Class
-    public class XboxController : IDisposable
+    public partial class XboxController : IDisposable
     {
         private IntPtr controller;
         

@@ -70,7 +70,7 @@ namespace REV.UI
         /// </summary>
         private void SimpleButtonIncrement(object sender, EventArgs e)
         {
-            InvokeOnClickIncrement(Enums.IncrementType.Increment);
+            InvokeOnClickIncrement(Enums.IncrementType.Increase);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace REV.UI
         /// </summary>
         private void simpleButtonDecrement_Click(object sender, EventArgs e)
         {
-            InvokeOnClickIncrement(Enums.IncrementType.Decrement);
+            InvokeOnClickIncrement(Enums.IncrementType.Decrease);
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
 using System.Windows.Forms;
-using Microsoft.Practices.ObjectBuilder2;
 using Unity;
-using Microsoft.Practices.Unity.ObjectBuilder;
+using Unity.Builder;
+using Unity.Extension;
+using Unity.Strategies;
 
 namespace REV.UI
 {
@@ -87,9 +88,9 @@ namespace REV.UI
             /// Called after the requested object has been built up.
             /// </summary>
             /// <param name="context">Context of the build operation.</param>
-            public override void PostBuildUp(IBuilderContext context)
+            public override void PostBuildUp(ref BuilderContext context)
             {
-                base.PostBuildUp(context);
+                base.PostBuildUp(ref context);
                 // We check if the object being constructed via Unity is tool tip related.
                 if (context.Existing != null && context.Existing is Control)
                 {

@@ -8,6 +8,8 @@ using REV.UI;
 
 namespace REVManagedWWise
 {
+    using Unity = EvriTec.Core.Unity;
+
     public partial class REVModelControl : XtraUserControl, IWWiseModelControl
     {
         public REVModelControl()

@@ -102,7 +102,7 @@ namespace REVManagedWWise
 			string folder = appData + "\\SolvoTra\\REV";
 			EvriTec.UI.Core.Unity.Register(EvriTec.Core.Unity.UnityContainer, folder);
 
-			Logging.Debug("Completed initialization: Wwise");
+			EvriTec.Core.Logging.Instance.Debug("Completed initialization: Wwise");
 
 			// Requires InstallFolder from SetupAssemblies or CheckRegistry.
 			Assembly.LoadFile(InstallFolder + "\\REV.Wrappers.dll");

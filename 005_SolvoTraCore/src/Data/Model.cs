@@ -90,7 +90,7 @@ namespace SolvoTra.Core.Data
         {
             var f = PartialDocument.OpenPartialDocument(filename);
             if (f.Ramp == null)
-                throw new Exception ("This file does contain a ramp.");
+                throw new Exception ("This file does not contain a ramp.");
             if (!f.Ramp.IsAccelerating)
                 throw new Exception("The file " + Path.GetFileNameWithoutExtension(filename) + " is not an acceleration ramp.");
             if (DecelRamp != null && DecelRamp.Channels != f.Ramp.WaveData.Channels)
@@ -117,7 +117,7 @@ namespace SolvoTra.Core.Data
 
             var f = PartialDocument.OpenPartialDocument(filename);
             if (f.Ramp == null)
-                throw new Exception ("This file does contain a ramp.");
+                throw new Exception ("This file does not contain a ramp.");
             if (f.Ramp.IsAccelerating)
                 throw new Exception("The file " + Path.GetFileNameWithoutExtension(filename) + " is not a deceleration ramp.");
             if (AccelRamp != null && AccelRamp.Channels != f.Ramp.WaveData.Channels)

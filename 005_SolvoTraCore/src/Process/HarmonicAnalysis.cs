@@ -248,7 +248,7 @@ namespace SolvoTra.Core.Process
             if (m.Match.Count > 0)
             {
                 s1 = m.Match.Average(x => x.Value.Item1);
-                s2 = m.Match.Average(x => x.Value.Item3.Nodes.Count);
+                s2 = (float)m.Match.Average(x => x.Value.Item3.Nodes.Count);
                 s3 = m.Match.Average(x => x.Value.Item4.Magnitude);
             }
             m.PartialStrengthScore = s2;

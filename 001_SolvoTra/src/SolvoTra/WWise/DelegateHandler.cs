@@ -8,6 +8,8 @@ using SolvoTra.Data.Messages;
 
 namespace SolvoTra.WWise
 {
+    using Unity = EvriTec.Core.Unity;
+
     // This class hosts all the delegates that the code uses to register listeners and 
     // gives the runtime somewhere to throw messages to interested code
     partial class DelegateHandler

@@ -19,7 +19,7 @@ namespace SolvoTra.Core.Process
         /// </summary>
         protected override bool PostProcessResults(float absoluteTime)
         {
-            this.PlayerType = ePlayerType.TimeControlled;
+            this.PlayerType = ePlayerType.Timebased;
 
             // Adjust for markers
             AdjustForMarkers();

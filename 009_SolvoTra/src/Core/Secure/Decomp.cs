@@ -110,7 +110,7 @@ namespace SolvoTra.Core.Secure
 
         static NLog.Logger _logger;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public Logger Logger { 
             get 
             {
@@ -159,18 +159,16 @@ namespace SolvoTra.Core.Secure
             foundNode = new Node();
             int indexFound = (int)(freq * freqDelta);
             int start = indexFound - 3;
-            // Start at 1 and end at Length - 1 so the i - 1 neighbour is always in range.
+            // Start at 1 and end at Length - 2 so the i - 1 and i + 1 neighbours are always in range.
             start = Math.Max(1, start);
             int end = indexFound + 3;
-            end = Math.Min(end, spectralData.Length - 1);
+            end = Math.Min(end, spectralData.Length - 2);
 
             Node? localNode = null;
 
             // Look for peaks +/- 3 indices of search frequency
             for (int i = start; i <= end; i++)
             {
-                // When end equals Length - 1, i + 1 reaches spectralData.Length, so the search
-                // window must stay clear of the top bin.
                 if(spectralData[i].GetMagnitude() >= spectralData[i - 1].GetMagnitude()  &&
                     spectralData[i].GetMagnitude() >= spectralData[i + 1].GetMagnitude())
                 {
@@ -380,7 +378,7 @@ namespace SolvoTra.Core.Secure
 
             int index = 0;
 
-            // waveData is passed by ref and refilled for each grain before being added to the
+            // waveData is passed out and refilled for each grain before being added to the
             // cache.
             WaveData waveData = default(WaveData);
 
@@ -392,7 +390,7 @@ namespace SolvoTra.Core.Secure
                     adjustedGrain.Grain.StartIndex,
                     adjustedGrain.Grain.Size,
                     adjustedGrain.SamplesExported, 
-                    ref waveData);
+                    out waveData);
                 ResampledGrain rsGrain = new ResampledGrain
                 {
                      OriginalSize = adjustedGrain.Grain.Size,
@@ -489,12 +487,12 @@ namespace SolvoTra.Core.Secure
         protected void TrimEnds()
         {
             // All function present content is accelerating
-            this.PlayerType = ePlayerType.Accelerating;
+            this.PlayerType = ePlayerType.Acceleration;
 
             if (false == IsAccelerating)
             {
                 // Seems we are decelerating - reverse and trim for acceleration
-                this.PlayerType = ePlayerType.Decelerating;
+                this.PlayerType = ePlayerType.Deceleration;
                 // A decelerating list is reversed so the same trimming handles both directions,
                 // then reversed back at the end.
                 GrainResults.Reverse();
@@ -522,7 +520,7 @@ namespace SolvoTra.Core.Secure
             // Almost done...
             GrainResults = tempList;
 
-            if(PlayerType == ePlayerType.Decelerating)
+            if(PlayerType == ePlayerType.Deceleration)
             {
                 GrainResults.Reverse();
             }

@@ -1,0 +1,42 @@
+namespace REVManagedWWise.Messages
+{
+    /// <summary>
+    /// Pedal input from the driving panel, each from 0 to 1.
+    /// </summary>
+    public class AcceleratorChanged
+    {
+        public float Throttle { get; set; }
+        public float Break { get; set; }
+    }
+
+    /// <summary>
+    /// The model scrubbed directly by RPM and load, each from 0 to 1.
+    /// </summary>
+    public class ScrubberChanged
+    {
+        public float RPM { get; set; }
+        public float Load { get; set; }
+    }
+
+    /// <summary>
+    /// Driving switched on or off.
+    /// </summary>
+    public class DrivingStatuschanged
+    {
+        public bool Enabled { get; set; }
+    }
+
+    /// <summary>
+    /// A slider of the model player was pressed.
+    /// </summary>
+    public class MouseDownStart
+    {
+    }
+
+    /// <summary>
+    /// The pressed slider was released.
+    /// </summary>
+    public class MouseDownFinish
+    {
+    }
+}
