@@ -276,6 +276,7 @@ namespace DevExpress.XtraEditors
         {
             Properties = new RepositoryItemTrackBar(this);
             ToolTipController.Assign(this, ref _toolTipController, null);
+            ValueChanged += RaiseEditValueChanged;
         }
 
         public RepositoryItemTrackBar Properties { get; private set; }
@@ -316,9 +317,9 @@ namespace DevExpress.XtraEditors
 
         public event EventHandler EditValueChanged;
 
-        protected override void OnValueChanged(EventArgs e)
+        // Mono's TrackBar raises ValueChanged without calling OnValueChanged, hence the handler.
+        private void RaiseEditValueChanged(object sender, EventArgs e)
         {
-            base.OnValueChanged(e);
             if (EditValueChanged != null)
             {
                 EditValueChanged(this, e);

@@ -23,7 +23,7 @@ namespace REV.Tests
     /// Made once: a steady 110 Hz tone and a 100 to 150 Hz sweep (14 harmonics each) written to
     /// wavs and analysed into documents; the sweep decomposed into a ramp.
     /// </summary>
-    public class CoreFixture
+    public class CoreFixture : IDisposable
     {
         public const int SampleRate = 22050;
         public const int WindowSize = 4096;
@@ -44,6 +44,11 @@ namespace REV.Tests
             Sweep.Harmonics = HarmonicAnalysis.AutoAnalyse(Sweep, 1.0f);
             Ramp = new GranularDecomp { Logger = Log }.BeginSyncDecomp(Sweep, Sweep.Harmonics, Sweep.WindowSize);
             Sweep.Ramp = Ramp;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
         }
 
         string WriteWave(string name, Func<double, double> frequencyAt, double seconds)

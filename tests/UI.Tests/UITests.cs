@@ -2,7 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using System.Linq;
+using System.Reflection;
 using DevExpress.Utils;
+using EvriTec.Core.Services;
+using SolvoTra.Data.Messages;
+using SolvoTra.Wrappers;
 using REV;
 using REV.UI;
 using Unity;
@@ -70,6 +75,34 @@ namespace UI.Tests
             Assert.Null(notBuilt.ToolTipControl.ToolTipController);
             Assert.Same(container.Resolve<PaintCoordinator>(), container.Resolve<PaintCoordinator>());
             Assert.NotNull(container.Resolve<NLog.Logger>());
+        }
+    
+        [Fact]
+        public void EngineSimulationControlAnnouncesEachEdit()
+        {
+            new EvriTec.Core.Unity();
+            var container = EvriTec.Core.Unity.UnityContainer;
+            EvriTec.UI.Core.Unity.Register(container, Path.Combine(Path.GetTempPath(), "rev-ui-tests"));
+            EngineSimulationControlDataChanged received = null;
+            container.Resolve<INotificationManager>().RegisterInterest<object, EngineSimulationControlDataChanged>((s, m) => received = m);
+
+            var control = container.Resolve<EngineSimulationControl>();
+            var data = new EngineSimulationControlData();
+            control.Present(data);
+
+            // Edit IdleLoad as the grid does: set it through its row, then raise the grid's event.
+            var grid = (PropertyGrid)control.Controls[0];
+            var item = grid.SelectedGridItem;
+            while (item.Parent != null) item = item.Parent;
+            var row = item.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>().Concat(new[] { c }))
+                .First(c => c.PropertyDescriptor != null && c.PropertyDescriptor.Name == "IdleLoad");
+            row.PropertyDescriptor.SetValue(data, 0.5f);
+            typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new PropertyValueChangedEventArgs(row, 0.7f) });
+            Pump(100);
+
+            Assert.Equal("IdleLoad", received.FieldName);
+            Assert.Equal(0.5f, received.Value);
         }
     }
 }

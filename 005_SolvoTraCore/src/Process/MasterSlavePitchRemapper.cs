@@ -172,7 +172,7 @@ namespace SolvoTra.Core.Process
 
 
 			// Emits rows for the slave with the lowest starting grain until the master's first
-			// frequency is reached.
+			// frequency is reached or the slave is on its last grain.
 			while (!clipEdges && startingFrequency.Item1 != 0 && indecies[startingFrequency.Item1] < grains[startingFrequency.Item1].Count - 1 && grains[0][indecies[0]].Frequency > grains[startingFrequency.Item1][indecies[startingFrequency.Item1]].Frequency)
 			{
 				var freq = grains[startingFrequency.Item1][indecies[startingFrequency.Item1]].Frequency;

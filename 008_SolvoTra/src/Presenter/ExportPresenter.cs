@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
 using SolvoTra.Core.Data;
+using SolvoTra.Core.Secure;
 using SolvoTra.Forms;
 using Unity;
 using NLog;
@@ -59,17 +62,26 @@ namespace SolvoTra.Presenter
 
         public void OnExportAll()
         {
-        }
-
-        public void ExportSingleEntry(ExportEntry exportEntry)
-        {
+            foreach (var exportEntry in Model.ExportEntrys)
+                ExportSingleEntry(exportEntry);
         }
 
         /// <summary>
-        /// Re-presents the current entries; the given entry is not removed from the list here.
+        /// Compiles the model with the entry's settings to the entry's path, relative to the
+        /// model's folder.
+        /// </summary>
+        public void ExportSingleEntry(ExportEntry exportEntry)
+        {
+            ExportPaths.Write(Logger, Model.Filename, exportEntry, Model.WindowSize,
+                properties => new AccelDecelModelSerialization().Serialize(Model, properties));
+        }
+
+        /// <summary>
+        /// Removes the entry and re-presents the rest.
         /// </summary>
         public void OnDeleteEntry(ExportEntry exportEntry)
         {
+            Model.ExportEntrys.Remove(exportEntry);
             Present(Model);
         }
     }
@@ -122,15 +134,51 @@ namespace SolvoTra.Presenter
 
         public void OnExportAll()
         {
+            foreach (var exportEntry in PartialDocument.ExportEntries)
+                ExportSingleEntry(exportEntry);
         }
 
+        /// <summary>
+        /// Compiles the document's ramp, with its control data, to a grain file.
+        /// </summary>
         public void ExportSingleEntry(ExportEntry exportEntry)
         {
+            ExportPaths.Write(Logger, PartialDocument.FileName, exportEntry, PartialDocument.WindowSize,
+                properties => new GranularBinarySerialization().Serialize(PartialDocument.Ramp, properties, PartialDocument.GranularModelControlData));
         }
 
         public void OnDeleteEntry(ExportEntry exportEntry)
         {
+            PartialDocument.ExportEntries.Remove(exportEntry);
             Present(PartialDocument);
+        }
+    }
+
+    static class ExportPaths
+    {
+        /// <summary>
+        /// Compiles with the entry's sample rate, window size (the source's when the entry has
+        /// none) and quality factor, and writes the bytes to the entry's relative path beside the
+        /// source file. Failures are logged.
+        /// </summary>
+        public static void Write(Logger logger, string sourceFile, ExportEntry exportEntry, int windowSize, Func<CreateProperties, byte[]> compile)
+        {
+            try
+            {
+                var properties = CreateProperties.Default();
+                properties.SamplingRate = exportEntry.SampleRate;
+                properties.WindowSize = exportEntry.WindowSize != 0 ? exportEntry.WindowSize : windowSize;
+                properties.QualityFactor = exportEntry.QualityFactor;
+                var fileName = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(sourceFile)), exportEntry.RelativePath);
+                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                var bytes = compile(properties);
+                File.WriteAllBytes(fileName, bytes);
+                logger.Debug("Exported " + exportEntry.Title + " to " + fileName + " (" + bytes.Length + " bytes).");
+            }
+            catch (Exception ex)
+            {
+                logger.ErrorException("Failed to export " + exportEntry.Title, ex);
+            }
         }
     }
 }

@@ -1,23 +1,20 @@
 using System.IO;
-using System.Reflection;
 
 namespace SolvoTra.Properties
 {
     /// <summary>
-    /// The program's built-in resources.
+    /// The program's built-in resources. EngineControlData is the preset list SimulationPresenter
+    /// reads when there is no EngineControlData.xml in the data folder: the embedded
+    /// EngineControlData.xml beside this file, one preset ("Default") in the layout
+    /// SaveEngineControlData writes.
     /// </summary>
     internal static class Resources
     {
-        /// <summary>
-        /// The preset engine and vehicle control data SimulationPresenter falls back to when
-        /// EngineControlData.xml is not in the data folder (the embedded
-        /// Properties/EngineControlData.xml, in the format SaveEngineControlData writes).
-        /// </summary>
         internal static string EngineControlData
         {
             get
             {
-                using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("SolvoTra.Properties.EngineControlData.xml"))
+                using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("SolvoTra.Properties.EngineControlData.xml"))
                 using (var reader = new StreamReader(stream))
                 {
                     return reader.ReadToEnd();
