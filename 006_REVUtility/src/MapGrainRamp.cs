@@ -10,6 +10,7 @@ using SolvoTra.Core.Data;
 using SolvoTra.Core.Process;
 using SolvoTra.Core.Wave;
 using Unity;
+using REV.Core.Diagnostics;
 using NLog;
 #endregion
 
