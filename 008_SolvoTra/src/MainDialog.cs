@@ -99,7 +99,7 @@ namespace SolvoTra
                 ControlPanel.Dock = System.Windows.Forms.DockStyle.Fill;
                 UnityContainer.BuildUp(ControlPanel);
 
-                UnityContainer.BuildUp(SimulationControl);
+                UnityContainer.BuildUp(simulationControl1);
 
                 // Settings.Contrast is a fraction of the slider maximum. For example, 0.57 with a
                 // maximum of 10 gives 5. Setting Value fires

@@ -281,7 +281,7 @@ namespace REV.Gui.Tests
                     App.Find<Button>(dialog, "buttonNewEntry").PerformClick();
                     App.Find<Button>(dialog, "buttonDelete").PerformClick();
                     afterDelete = dialog.Entries.Length;
-                    dialog.Entries[0].RelativePath = "out\\low.mod";
+                    dialog.Entries[0].RelativePath = "out/low.mod";
                     dialog.Entries[0].SampleRate = 11025;
                     App.Find<Button>(dialog, "buttonExportAll").PerformClick();
                     dialog.Close();

@@ -46,7 +46,7 @@ namespace SolvoTra.Presenter
         {
             CentralPresenter = centralPresenter;
             Control = modelControl;
-            UnityContainer.BuildUp(Control);
+            UnityContainer.BuildUp(Control.GetType(), Control);
             Control.Initialize(this);
             Control.ModelIsActive = false;
 

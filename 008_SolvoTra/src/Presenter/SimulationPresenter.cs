@@ -81,11 +81,11 @@ namespace SolvoTra.Presenter
         {
             CentralPresenter = centralPresenter;
             Control = simulationControl;
-            UnityContainer.BuildUp(Control as ISimulationControl);
+            UnityContainer.BuildUp(Control.GetType(), Control);
             Control.Initialize(this);
             LoadEngineControlData();
 
-            UnityContainer.BuildUp(Control.EngineControl);
+            UnityContainer.BuildUp(Control.EngineControl.GetType(), Control.EngineControl);
             Control.EngineControl.Initialize(this);
             Control.DisplayPresets(VehicleControlDataList.Keys.ToArray());
         }
