@@ -27,6 +27,11 @@ public static unsafe class HostExample
         Console.WriteLine("{0,-52} {1}", call, result);
     }
 
+    static string Address(void* pointer)
+    {
+        return pointer == null ? "null" : "0x" + ((IntPtr)pointer).ToString("x");
+    }
+
     [STAThread]
     public static void Main(string[] args)
     {
@@ -63,9 +68,9 @@ public static unsafe class HostExample
         string error = null;
         Show("Startup.CheckRegistry()", new Startup().CheckRegistry(ref error) + " " + error);
 
-        Show("CreatePlugin(1, 1)", (IntPtr)Module1.CreatePlugin(1, 1));
+        Show("CreatePlugin(1, 1)", Address(Module1.CreatePlugin(1, 1)));
         var plugin = (REVModelPlayerPlugin*)Module1.CreatePlugin(Module1.CompanyId, Module1.PluginId);
-        Show("CreatePlugin(" + Module1.CompanyId + ", " + Module1.PluginId + ")", (IntPtr)plugin);
+        Show("CreatePlugin(" + Module1.CompanyId + ", " + Module1.PluginId + ")", Address(plugin));
         Show("InitPlugin()", Module1.InitPlugin(plugin, null));
 
         IPluginPropertySet propertySet;
@@ -112,6 +117,8 @@ public static unsafe class HostExample
         Show("driving panel RPM 40%", Module1.PlaybackMethod + " rpm " + Module1.Rpm + " load " + Module1.Load);
         panel.Driving.Checked = false;
         Show("driving panel switched off", Module1.PlaybackMethod);
+        var modelControl = new REVModelControl();
+        Show("REVModelControl tabs", modelControl.EngineSimulationControl.GetType().Name + ", " + modelControl.GranularDataControl.GetType().Name);
         Module1.RequestReset(plugin);
         notifications.Notify(panel, new MouseDownStart(), true);
         Show("MouseDownStart: state flag", *((byte*)plugin + Module1.StateFlagOffset));
@@ -157,9 +164,14 @@ public static unsafe class HostExample
         string wav = Path.Combine(folder, "sweep.wav");
         WaveFile.CreateWave(new WaveData("sweep", new[] { samples }, rate)).WriteWaveFile(wav);
 
+        // The analysis reports through the caller's synchronization context, which this thread
+        // would block waiting; without one it reports from its worker.
         PartialDocument document = null;
         var done = new ManualResetEventSlim();
+        var context = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(null);
         new PartialAnalysis().AnalyseWaveFile(wav, 4096, result => { document = result; done.Set(); }, null);
+        SynchronizationContext.SetSynchronizationContext(context);
         done.Wait();
         document.Harmonics = HarmonicAnalysis.AutoAnalyse(document, 1.0f);
         var model = new Model { AccelRamp = new GranularDecomp().BeginSyncDecomp(document, document.Harmonics, document.WindowSize) };

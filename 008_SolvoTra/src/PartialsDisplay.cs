@@ -17,14 +17,15 @@ namespace SolvoTra
 {
     /// <summary>
     /// The analysis tab's drawing plane: time across, frequency up, within ZoomRectangle (fractions
-    /// of the document's duration and of Constants.KMaxFreq). It draws the partials (contrast from
+    /// of the document's duration, and of Constants.KMaxFreq counted down from the top, as
+    /// PartialAnalysis.PostParseStatistics sets it). It draws the partials (contrast from
     /// ChangeContract), the tagged harmonics, the ramp's grains, the markers and the scrub line.
     /// Left click scrubs (or tags after StartTagging), a left drag zooms, a double click unzooms,
     /// the right button opens the edit menu; the keys are listed in that menu.
     /// </summary>
     public class PartialsDisplay : Control, IPartialsDisplay
     {
-        private static readonly RectangleF KDefaultZoom = new SolvoTra.Core.Data.Properties().ZoomRectangle;
+        private static readonly RectangleF KDefaultZoom = new RectangleF(0, 1f - (float)Constants.KInitialDisplayFreq / Constants.KMaxFreq, 1, (float)Constants.KInitialDisplayFreq / Constants.KMaxFreq);
 
         private PartialDocument document;
         private Bitmap partialsLayer;
@@ -337,7 +338,7 @@ namespace SolvoTra
             {
                 var zoom = new RectangleF(
                     zoomRectangle.X + zoomRectangle.Width * dragRectangle.Left / ClientSize.Width,
-                    zoomRectangle.Y + zoomRectangle.Height * (ClientSize.Height - dragRectangle.Bottom) / ClientSize.Height,
+                    zoomRectangle.Y + zoomRectangle.Height * dragRectangle.Top / ClientSize.Height,
                     zoomRectangle.Width * dragRectangle.Width / ClientSize.Width,
                     zoomRectangle.Height * dragRectangle.Height / ClientSize.Height);
                 dragRectangle = Rectangle.Empty;
@@ -367,7 +368,7 @@ namespace SolvoTra
 
         public float FrequencyToY(float freq)
         {
-            return ClientSize.Height - (freq / Constants.KMaxFreq - zoomRectangle.Y) / zoomRectangle.Height * ClientSize.Height;
+            return (1f - freq / Constants.KMaxFreq - zoomRectangle.Y) / zoomRectangle.Height * ClientSize.Height;
         }
 
         public float XToTime(int x)
@@ -377,7 +378,7 @@ namespace SolvoTra
 
         public float YToFrequency(int y)
         {
-            return (zoomRectangle.Y + zoomRectangle.Height * (ClientSize.Height - y) / Math.Max(1, ClientSize.Height)) * Constants.KMaxFreq;
+            return (1f - zoomRectangle.Y - zoomRectangle.Height * y / Math.Max(1, ClientSize.Height)) * Constants.KMaxFreq;
         }
 
         private Bitmap DrawPartials()

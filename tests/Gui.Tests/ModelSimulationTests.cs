@@ -28,7 +28,7 @@ namespace REV.Gui.Tests
     /// Made once: a 100 to 150 Hz sweep, a 100 Hz idle tone, three pops in one file and a stereo
     /// wav; the sweep analysed and decomposed into a ramp and saved as a .partial, as REV does.
     /// </summary>
-    public class ModelFiles
+    public class ModelFiles : IDisposable
     {
         public const int SampleRate = 22050;
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "gui-model-" + Guid.NewGuid().ToString("N"));
@@ -55,6 +55,11 @@ namespace REV.Gui.Tests
             Partial = Path.Combine(Folder, "sweep.partial");
             document.FileName = Partial;
             using (var fs = File.Create(Partial)) new BinaryFormatter().Serialize(fs, document);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
         }
 
         static float[][] Tone(Func<double, double> frequencyAt, double seconds)

@@ -48,7 +48,8 @@ namespace SolvoTra.Forms
                     int start = (int)((long)x * samples.Length / Width);
                     int end = Math.Max(start + 1, (int)((long)(x + 1) * samples.Length / Width));
                     float low = float.MaxValue, high = float.MinValue;
-                    for (int i = start; i < end && i < samples.Length; i++)
+                    // From the column before's last sample, so that the columns join.
+                    for (int i = Math.Max(0, start - 1); i < end && i < samples.Length; i++)
                     {
                         low = Math.Min(low, samples[i]);
                         high = Math.Max(high, samples[i]);

@@ -57,12 +57,12 @@ namespace SolvoTra.Forms.UserControls
         }
 
         /// <summary>
-        /// Disposing also ends ShowDialog, which is how the callers close the form when their work
-        /// finishes or is cancelled.
+        /// Disposing also ends ShowDialog, which is how the callers close the modal form when their
+        /// work finishes or is cancelled.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && Visible)
+            if (disposing && Modal && Visible)
             {
                 Close();
             }
