@@ -99,7 +99,7 @@ namespace SolvoTra
                 ControlPanel.Dock = System.Windows.Forms.DockStyle.Fill;
                 UnityContainer.BuildUp(ControlPanel);
 
-                UnityContainer.BuildUp(simulationControl1);
+                UnityContainer.BuildUp(SimulationControl);
 
                 // Settings.Contrast is a fraction of the slider maximum. For example, 0.57 with a
                 // maximum of 10 gives 5. Setting Value fires
@@ -248,7 +248,7 @@ namespace SolvoTra
         }
 
         /// <summary>
-        /// Any page other than the three known ones is reported as Analysis.
+        /// Any page other than the three known ones is reported as Partials (the analysis tab).
         /// </summary>
         public CurrentView CurrentView
         {

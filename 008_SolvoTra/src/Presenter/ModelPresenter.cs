@@ -328,7 +328,7 @@ namespace SolvoTra.Presenter
             }
             catch (Exception ex)
             {
-                Logger.ErrorException("Failed to " + what + ": " + ex.Message, ex);
+                Logger.ErrorException("Failed to " + what + ".", ex);
                 return false;
             }
         }
