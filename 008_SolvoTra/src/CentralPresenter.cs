@@ -157,6 +157,9 @@ namespace SolvoTra
 
         public void OnClickExport()
         {
+            var exportPresenter = UnityContainer.Resolve<PartialExportPresenter>();
+            exportPresenter.Initialize();
+            exportPresenter.Present(PartialDocument);
         }
 
         public void OnNewDocument(string waveFileName, int windowSize)

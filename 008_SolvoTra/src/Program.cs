@@ -28,6 +28,8 @@ namespace SolvoTra
 
             string dataRootLocal = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\SolvoTra\REV";
             Directory.CreateDirectory(dataRootLocal);
+            // The arguments are taken relative to where REV was started, before that changes.
+            parameters = Array.ConvertAll(parameters, Path.GetFullPath);
             // Making the data folder current lets the relative file names used in LoadSettings
             // resolve here rather than beside the executable.
             Directory.SetCurrentDirectory(dataRootLocal);

@@ -265,7 +265,7 @@ namespace REV.Gui.Tests
         }
 
         [Fact]
-        public void ModelExportWritesEachEntryWithItsOwnSettings()
+        public void ExportWritesEachEntryWithItsOwnSettings()
         {
             using (var app = new App(f.Folder))
             {
@@ -299,6 +299,23 @@ namespace REV.Gui.Tests
                 Assert.Equal("ADM2", header.ID);
                 Assert.Equal(11025, BitConverter.ToInt32(bytes, (int)header.AccelRampOffset + 32));
                 Assert.Single(app.Models.Model.ExportEntrys);
+
+                // File > Export: the document's ramp to a grain file
+                app.Central.OnOpenDocument(f.Partial);
+                var documentDialog = new ExportDialog();
+                EvriTec.Core.Unity.UnityContainer.RegisterInstance(documentDialog);
+                documentDialog.Shown += (s, e) =>
+                {
+                    App.Find<Button>(documentDialog, "buttonNewEntry").PerformClick();
+                    documentDialog.Entries[0].RelativePath = "out/sweep.grain";
+                    documentDialog.Entries[0].SampleRate = 11025;
+                    App.Find<Button>(documentDialog, "buttonExport").PerformClick();
+                    documentDialog.Close();
+                };
+                app.Central.OnClickExport();
+                bytes = File.ReadAllBytes(Path.Combine(f.Folder, "out", "sweep.grain"));
+                Assert.Equal("GRN1", Id(bytes, 0));
+                Assert.Equal(11025, BitConverter.ToInt32(bytes, 32));
             }
         }
 

@@ -20,7 +20,7 @@ namespace SolvoTra.Forms
         public ExportDialog()
         {
             Text = "Export";
-            Width = 900;
+            Width = 960;
             Height = 400;
             StartPosition = FormStartPosition.CenterParent;
             AddButton("Close", "buttonClose").Click += (s, e) => Close();

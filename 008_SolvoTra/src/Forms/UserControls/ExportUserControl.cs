@@ -34,11 +34,11 @@ namespace SolvoTra.Forms.UserControls
                 {
                     return;
                 }
-                AddField("Title", 120, value.Title, v => value.Title = v);
-                AddField("Relative path", 200, value.RelativePath, v => value.RelativePath = v);
-                AddField("Sample rate", 60, value.SampleRate.ToString(), v => { int i; if (int.TryParse(v, out i)) value.SampleRate = i; });
-                AddField("Window size", 60, value.WindowSize.ToString(), v => { int i; if (int.TryParse(v, out i)) value.WindowSize = i; });
-                AddField("Quality", 40, value.QualityFactor.ToString(), v => { float f; if (float.TryParse(v, out f)) value.QualityFactor = f; });
+                AddField("Title", 90, value.Title, v => value.Title = v);
+                AddField("Path", 160, value.RelativePath, v => value.RelativePath = v);
+                AddField("Rate", 50, value.SampleRate.ToString(), v => { int i; if (int.TryParse(v, out i)) value.SampleRate = i; });
+                AddField("Window", 50, value.WindowSize.ToString(), v => { int i; if (int.TryParse(v, out i)) value.WindowSize = i; });
+                AddField("Quality", 35, value.QualityFactor.ToString(), v => { float f; if (float.TryParse(v, out f)) value.QualityFactor = f; });
                 var bigEndian = new CheckBox { Text = "Big endian", Checked = value.BigEndian, AutoSize = true };
                 bigEndian.CheckedChanged += (s, e) => value.BigEndian = bigEndian.Checked;
                 panel.Controls.Add(bigEndian);
