@@ -17,7 +17,8 @@ using REVManagedWWise.Messages;
 
 /// <summary>
 /// Plays the authoring tool's part: installs the plug-in's assemblies where its Startup looks for
-/// them, creates an instance, makes the calls the tool makes and prints what each gives.
+/// them, creates an instance (the first CreatePlugin starts the plug-in's managed side), makes the
+/// calls the tool makes and prints what each gives.
 /// Usage: HostExample.exe [model file]; without one, a model is made from a generated sweep.
 /// </summary>
 public static unsafe class HostExample
@@ -63,14 +64,13 @@ public static unsafe class HostExample
     static void Run(string install, string modelFile)
     {
         Show("install folder", install);
-        Show("Assemblies.Resolve()", Assemblies.Resolve());
-        Show("  REVManagedWWise from", Assemblies.REVManagedAssembly.Location);
-        string error = null;
-        Show("Startup.CheckRegistry()", new Startup().CheckRegistry(ref error) + " " + error);
-
         Show("CreatePlugin(1, 1)", Address(Module1.CreatePlugin(1, 1)));
+        Show("  managed start: PluginAvailable", Module1.PluginAvailable);
+        Show("  REVManagedWWise from", Assemblies.REVManagedAssembly.Location);
         var plugin = (REVModelPlayerPlugin*)Module1.CreatePlugin(Module1.CompanyId, Module1.PluginId);
         Show("CreatePlugin(" + Module1.CompanyId + ", " + Module1.PluginId + ")", Address(plugin));
+        string error = null;
+        Show("Startup.CheckRegistry()", new Startup().CheckRegistry(ref error) + " " + error);
         Show("InitPlugin()", Module1.InitPlugin(plugin, null));
 
         IPluginPropertySet propertySet;
@@ -92,8 +92,6 @@ public static unsafe class HostExample
         Module1.ResetProperty(plugin, &propertySet, null, null);
         Module1.ResetInnerObject(plugin, &propertySet, 0, IAudioPlugin.NotifyInnerObjectOperation.InnerObjectAdded);
         Show("ResetProperty + ResetInnerObject: pending, requests", *((byte*)plugin + Module1.PendingResetOffset) + ", " + *(int*)((byte*)plugin + Module1.PendingResetValueOffset));
-        Module1.ProcessPendingReset(plugin);
-        Show("ProcessPendingReset(): ThrottleAttack, pending", engine.ThrottleAttack + ", " + *((byte*)plugin + Module1.PendingResetOffset) + ", hash " + Module1.ComputeHash(plugin, &hash)->Value.ToString("x8"));
 
         Module1.SetEngineState(plugin, 0.5f, 0.25f);
         Show("SetEngineState(0.5, 0.25)", Module1.PlaybackMethod + " rpm " + Module1.Rpm + " load " + Module1.Load);
@@ -119,11 +117,11 @@ public static unsafe class HostExample
         Show("driving panel switched off", Module1.PlaybackMethod);
         var modelControl = new REVModelControl();
         Show("REVModelControl tabs", modelControl.EngineSimulationControl.GetType().Name + ", " + modelControl.GranularDataControl.GetType().Name);
-        Module1.RequestReset(plugin);
         notifications.Notify(panel, new MouseDownStart(), true);
-        Show("MouseDownStart: state flag", *((byte*)plugin + Module1.StateFlagOffset));
+        Show("MouseDownStart: state flag, ThrottleAttack", *((byte*)plugin + Module1.StateFlagOffset) + ", " + engine.ThrottleAttack);
         notifications.Notify(panel, new MouseDownFinish(), true);
         Show("MouseDownFinish: state flag, pending reset", *((byte*)plugin + Module1.StateFlagOffset) + ", " + *((byte*)plugin + Module1.PendingResetOffset));
+        Show("  the queued reset applied: ThrottleAttack", engine.ThrottleAttack + ", hash " + Module1.ComputeHash(plugin, &hash)->Value.ToString("x8"));
 
         try
         {

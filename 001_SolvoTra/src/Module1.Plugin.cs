@@ -5,10 +5,16 @@ using SolvoTra.Data.Messages;
 internal static partial class Module1
 {
     /// <summary>
+    /// Whether the plug-in's managed start went well. It runs when Module1 is first used, so the
+    /// host's first CreatePlugin starts REVManagedWWise (install folder, assembly resolve,
+    /// Initialize) before it builds an instance.
+    /// </summary>
+    internal static bool PluginAvailable = Assemblies.Resolve() == 0;
+
+    /// <summary>
     /// The ids the host asks CreatePlugin for; they must match the plug-in's registration with the
     /// authoring tool.
     /// </summary>
-    internal static bool PluginAvailable = true;
     internal const ushort CompanyId = 64;
     internal const ushort PluginId = 100;
 
@@ -33,11 +39,7 @@ internal static partial class Module1
         SetDelegateHandler(AllocDelegateHandle((DelegateHandleStore*)(p + DelegateHandlerOffset)), handler);
         AllocGcHandle(p + MediaConverterOffset + ConverterHandleOffset);
         SetMediaConverter((msclr.MediaConverterAutoHandle*)(p + MediaConverterOffset + ConverterHandleOffset), new MediaConverter());
-        // Messages need the container that Startup.Initialize makes.
-        if (EvriTec.Core.Unity.UnityContainer != null)
-        {
-            handler.Initialize();
-        }
+        handler.Initialize();
         return s;
     }
 

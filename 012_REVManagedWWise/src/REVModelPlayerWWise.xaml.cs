@@ -13,6 +13,8 @@ using System.Windows.Forms;
 
 namespace REVManagedWWise
 {
+    using Unity = EvriTec.Core.Unity;
+
     /// <summary>
     /// Interaction logic for REVModelPlayerWWise.xaml
     /// </summary>

@@ -21,14 +21,16 @@ namespace REV.Tests
     /// </summary>
     public unsafe class PluginTests : IDisposable
     {
-        readonly REVModelPlayerPlugin* plugin;
+        REVModelPlayerPlugin* plugin;
 
+        /// <summary>
+        /// The plug-in is installed as the host would have it; the first CreatePlugin starts its
+        /// managed side.
+        /// </summary>
         public PluginTests()
         {
-            if (EvriTec.Core.Unity.UnityContainer == null)
-                new EvriTec.Core.Unity();
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            plugin = (REVModelPlayerPlugin*)Module1.CreatePlugin(Module1.CompanyId, Module1.PluginId);
+            HostExample.WithInstallFolder(install => plugin = (REVModelPlayerPlugin*)Module1.CreatePlugin(Module1.CompanyId, Module1.PluginId));
         }
 
         public void Dispose()
@@ -156,7 +158,7 @@ namespace REV.Tests
             // A reset queued during a slider drag is applied when the slider is released.
             Engine.ThrottleAttack = 0.9f;
             Send(new MouseDownStart());
-            Module1.RequestReset(plugin);
+            Module1.ResetProperty(plugin, null, null, null);
             Assert.Equal(1, *(P + Module1.StateFlagOffset));
             Assert.Equal(0.9f, Engine.ThrottleAttack);
             Send(new MouseDownFinish());
@@ -184,14 +186,11 @@ namespace REV.Tests
         }
 
         [Fact]
-        public void ResolveLoadsTheManagedPartAndStartupChecksTheRegistry()
+        public void CreatePluginStartsTheManagedPartAndStartupChecksTheRegistry()
         {
-            HostExample.WithInstallFolder(install =>
-            {
-                Assert.Equal(0, Assemblies.Resolve());
-                Assert.Equal("REVManagedWWise", Assemblies.REVManagedAssembly.GetName().Name);
-                Assert.NotNull(EvriTec.Core.Unity.UnityContainer.Resolve<INotificationManager>());
-            });
+            Assert.True(Module1.PluginAvailable);
+            Assert.Equal("REVManagedWWise", Assemblies.REVManagedAssembly.GetName().Name);
+            Assert.NotNull(EvriTec.Core.Unity.UnityContainer.Resolve<INotificationManager>());
             string error = null;
             Assert.Equal(1, new Startup().CheckRegistry(ref error));
             Assert.StartsWith("Failed to find SolvoTra Registry.", error);
