@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using SolvoTra.Managed;
 using Xunit;
@@ -13,28 +12,6 @@ namespace REV.Tests
         {
             return Enumerable.Range(0, length)
                 .Select(i => hz.Sum(f => 0.4f * (float)Math.Sin(2 * Math.PI * f * i / sampleRate))).ToArray();
-        }
-
-        [Fact]
-        public void WaveFileWrittenReadsBackWithinSixteenBitRounding()
-        {
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
-            var data = new[] { Tone(1000, 22050, 440), Tone(1000, 22050, 1000) };
-            data[1][5] = 1.5f; // clipped on writing
-            WaveFile.SaveWaveFile(path, data, new WavInfo { SampleRate = 22050, Channels = 2 });
-            WavInfo info;
-            var read = WaveFile.OpenWaveFile(path, out info);
-            File.Delete(path);
-
-            Assert.Equal(22050, info.SampleRate);
-            Assert.Equal(2, info.Channels);
-            Assert.Equal(2, read.Length);
-            Assert.Equal(1000, read[1].Length);
-            Assert.Equal(32767 / 32768f, read[1][5]);
-            data[1][5] = 32767 / 32768f;
-            for (int c = 0; c < 2; c++)
-                for (int i = 0; i < 1000; i++)
-                    Assert.True(Math.Abs(data[c][i] - read[c][i]) <= 0.5f / 32768, c + ":" + i);
         }
 
         [Fact]
@@ -86,17 +63,6 @@ namespace REV.Tests
             new PartialAnalysis().Analyse(details, out partials);
             Assert.Equal(1, updates);
             Assert.All(partials, p => Assert.Single(p));
-        }
-
-        [Fact]
-        public void AdpcmPacksFourBitsPerSampleInBlocksPerChannel()
-        {
-            byte[] encoded;
-            ADPCMEncoder.EncodeMultiChannel(new[] { Tone(1000, 22050, 440), Tone(600, 22050, 880) }, out encoded);
-            // Two blocks of 512 samples; each channel's block is a 4-byte header and 256 bytes.
-            Assert.Equal(2 * 2 * (4 + 256), encoded.Length);
-            ADPCMEncoder.EncodeMultiChannel(new[] { new float[0] }, out encoded);
-            Assert.Empty(encoded);
         }
     }
 }

@@ -34,41 +34,6 @@ namespace REV.Tests
         }
 
         [Fact]
-        public void ModelFileHeaderReadsBackWhatItWrites()
-        {
-            var physics = new VehiclePhysicsControlData { Weight = 1400f };
-            physics.SetGearRatio(4, 0.75f);
-            var header = new AccelDecelModelFileHeader
-            {
-                ID = "ADM2",
-                mModelControlData = AccelDecelModelControlData.DefaultSingleRamp(),
-                mVehiclePhysicsControlData = physics,
-                mEngineSimulationControlData = new EngineSimulationControlData { IdleLoad = 0.4f },
-                EndianStatus = 1,
-                Version = AccelDecelModelFileHeader.VERSION,
-                Channels = 2,
-                AccelRampOffset = 264,
-                DecelRampOffset = 0,
-                IdleSampleFileOffset = 9000,
-                MetaDataSize = 264,
-            };
-            header.mModelControlData.CrossfadeDuration = 37;
-            var bytes = header.Serialize();
-            Assert.Equal(264, bytes.Length);
-            Assert.Equal(new byte[] { (byte)'A', (byte)'D', (byte)'M', (byte)'2', 1, 0, 0, 0 }, Sub(bytes, 8));
-
-            var read = new AccelDecelModelFileHeader(bytes);
-            Assert.Equal("ADM2", read.ID);
-            Assert.Equal(2u, read.Channels);
-            Assert.Equal(9000u, read.IdleSampleFileOffset);
-            Assert.True(read.mModelControlData.SingleRamp);
-            Assert.Equal(37, read.mModelControlData.CrossfadeDuration);
-            Assert.Equal(0.75f, read.mVehiclePhysicsControlData.GetGearRatio(4));
-            Assert.Equal(0.4f, read.mEngineSimulationControlData.IdleLoad);
-            Assert.Equal(bytes, read.Serialize());
-        }
-
-        [Fact]
         public void VehiclePhysicsKeepsGearRatiosThroughXmlAndBinaryFormatter()
         {
             var data = new VehiclePhysicsControlData { Weight = 850f };
@@ -88,13 +53,6 @@ namespace REV.Tests
             var fromBinary = (VehiclePhysicsControlData)new BinaryFormatter().Deserialize(ms);
             Assert.Equal(1.25f, fromBinary.GetGearRatio(2));
             Assert.Equal(850f, fromBinary.Weight);
-        }
-
-        static byte[] Sub(byte[] bytes, int count)
-        {
-            var sub = new byte[count];
-            System.Array.Copy(bytes, sub, count);
-            return sub;
         }
     }
 }

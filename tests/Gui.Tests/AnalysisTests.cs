@@ -266,6 +266,50 @@ namespace REV.Gui.Tests
             }
         }
 
+        /// <summary>
+        /// File > Open wav's dialog: a name that does not exist shows the message and the dialog
+        /// stays open; an existing wav closes it with OK.
+        /// </summary>
+        [Fact]
+        public void WavDialogStaysOpenUntilTheFileExists()
+        {
+            using (var dialog = new SolvoTra.Forms.OpenDialog.OpenWavFileDialog())
+            using (var click = new System.Windows.Forms.Timer { Interval = 200 })
+            using (var dismiss = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                string afterWrongName = null;
+                int messages = 0;
+                click.Tick += (s, e) =>
+                {
+                    click.Stop();
+                    // The second OK comes once the dialog's own loop has run on.
+                    if (afterWrongName == null)
+                    {
+                        afterWrongName = "";
+                        dialog.FileDlgFileName = f.Wav + ".missing";
+                        dialog.AcceptButton.PerformClick();
+                        click.Start();
+                        return;
+                    }
+                    afterWrongName = dialog.Visible + " " + dialog.DialogResult;
+                    dialog.FileDlgFileName = f.Wav;
+                    dialog.AcceptButton.PerformClick();
+                };
+                dismiss.Tick += (s, e) =>
+                {
+                    foreach (var message in Application.OpenForms.Cast<Form>().Where(x => x != dialog && x.Modal).ToArray())
+                    {
+                        messages++;
+                        message.Close();
+                    }
+                };
+                dialog.Shown += (s, e) => { click.Start(); dismiss.Start(); };
+                Assert.Equal(DialogResult.OK, ((Form)dialog).ShowDialog());
+                Assert.Equal("True None", afterWrongName);
+                Assert.Equal(1, messages);
+            }
+        }
+
         [Fact]
         public void OpenSaveAndCloseAPartial()
         {

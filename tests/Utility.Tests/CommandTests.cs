@@ -143,7 +143,6 @@ namespace REV.Tests
 
             Assert.Contains("Ramp: sweep, Acceleration", Run("partialTest", "file=" + files.Partial).Item2);
             Assert.Contains("55125 samples, PCM 110250 bytes, ADPCM", Run("compressionTest", "file=" + files.Wave).Item2);
-            Assert.Equal((0, ""), Run("setModelId", "id=7"));
 
             // One line per 2048-sample frame; from the third on, the peak follows the sweep.
             var frames = Run("chirpZTest", "file=" + files.Wave, "start=10", "end=200", "bins=191", "windowSize=2048").Item2

@@ -17,7 +17,7 @@ namespace SolvoTra.Forms.OpenDialog
         private readonly Button buttonBrowse = new Button { Left = 318, Top = 10, Width = 80, Text = "Browse..." };
         private readonly Label labelWindow = new Label { Left = 10, Top = 46, Width = 100, Text = "Window size" };
         private readonly ComboBox comboWindowSize = new ComboBox { Left = 118, Top = 42, Width = 120, DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly Button buttonOk = new Button { Left = 238, Top = 80, Width = 75, Text = "OK", DialogResult = DialogResult.OK };
+        private readonly Button buttonOk = new Button { Left = 238, Top = 80, Width = 75, Text = "OK" };
         private readonly Button buttonCancel = new Button { Left = 322, Top = 80, Width = 75, Text = "Cancel", DialogResult = DialogResult.Cancel };
 
         public OpenWavFileDialog()
@@ -43,8 +43,9 @@ namespace SolvoTra.Forms.OpenDialog
                 if (!File.Exists(FileDlgFileName))
                 {
                     MessageBox.Show(this, "Choose an existing wave file.", Text);
-                    DialogResult = DialogResult.None;
+                    return;
                 }
+                DialogResult = DialogResult.OK;
             };
         }
 
