@@ -322,6 +322,54 @@ namespace REV.Tests
             Assert.InRange(energies.Last().Node.Frequency, 61, 63);
         }
 
+        class FailingDecomp : GranularDecomp
+        {
+            protected override bool PostProcessResults(float absoluteTime) { throw new InvalidOperationException("post processing failed"); }
+        }
+
+        class InlineContext : SynchronizationContext
+        {
+            public Exception Error;
+            public override void Post(SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Error = e; } }
+        }
+
+        PartialDocument Marked(float start, float end)
+        {
+            return new PartialDocument { WaveData = f.Sweep.WaveData, Properties = f.Sweep.Properties, WindowSize = f.Sweep.WindowSize, Boundaries = new[] { start, end } };
+        }
+
+        [Fact]
+        public void DecompositionNearOrOutsideTheMarkers()
+        {
+            // The slice (1.0 s of 2 s) just before the end marker: tracking goes backward from it.
+            var ramp = new GranularDecomp { Logger = CoreFixture.Log }.BeginSyncDecomp(Marked(0, 0.515f), f.Sweep.Harmonics, f.Sweep.WindowSize);
+            Assert.NotNull(ramp);
+            Assert.True(ramp.Grains.Count > 100, ramp.Grains.Count + " grains");
+            Assert.InRange(ramp.EndTime, 0.95f, 1.02f);
+
+            // The slice before the start marker: no grain inside the markers, so no ramp.
+            Assert.Null(new GranularDecomp { Logger = CoreFixture.Log }.BeginSyncDecomp(Marked(0.6f, 1), f.Sweep.Harmonics, f.Sweep.WindowSize));
+
+            // A failing background run finishes with no ramp.
+            var context = new InlineContext();
+            var old = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                Ramp result = f.Ramp;
+                var finished = new ManualResetEventSlim();
+                new FailingDecomp { Logger = CoreFixture.Log }.BeginAsynDecomp(Marked(0.6f, 1), f.Sweep.Harmonics, f.Sweep.WindowSize, r => { result = r; finished.Set(); }, null, null);
+                SpinWait.SpinUntil(() => finished.IsSet || context.Error != null, 60000);
+                Assert.Null(context.Error);
+                Assert.True(finished.IsSet);
+                Assert.Null(result);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(old);
+            }
+        }
+
         [Fact]
         public void RemapperLeadsInFromASlaveBelowTheMaster()
         {

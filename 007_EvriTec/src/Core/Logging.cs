@@ -58,9 +58,9 @@ namespace EvriTec.Core
             var fileLoggingTarget = new NLog.Targets.FileTarget();
 
             CurrentLoggingDirectory = loggingFolder;
-            fileLoggingTarget.Layout = @"${longdate} ${logger} ${message} ${exception:format=type,message,method,stacktrace:maxInnerExceptionLevel=5:innerFormat=shortType,message,method,stacktrace}}";
+            fileLoggingTarget.Layout = @"${longdate} ${logger} ${message} ${exception:format=type,message,method,stacktrace:maxInnerExceptionLevel=5:innerFormat=shortType,message,method,stacktrace}";
             fileLoggingTarget.FileName = CurrentLoggingDirectory + "/logs/logfile.txt";
-            fileLoggingTarget.ArchiveFileName = CurrentLoggingDirectory + "archives/log.{#####}.txt";
+            fileLoggingTarget.ArchiveFileName = CurrentLoggingDirectory + "/archives/log.{#####}.txt";
             fileLoggingTarget.ArchiveAboveSize = 4 * 1024 * 1024; // Archive files above 4 mb
             fileLoggingTarget.ArchiveNumbering = ArchiveNumberingMode.Sequence;
             fileLoggingTarget.ConcurrentWrites = false;

@@ -49,9 +49,9 @@ namespace EvriTec.Core.Services
         {
             foreach (Topic topic in Topics)
             {
-                if (topic.MessageType == typeof(TMessage) && topic.InterfaceType.IsAssignableFrom(typeof(TInterface)))
+                if (topic.MessageType == typeof(TMessage) && topic.InterfaceType == typeof(TInterface))
                 {
-                    topic.Callbacks.Add(new Callback { Context = SynchronizationContext.Current, EventListener = notifyHandler });
+                    topic.Callbacks.Add(new Callback { Context = SynchronizationContext.Current ?? new SynchronizationContext(), EventListener = notifyHandler });
                     return;
                 }
             }
@@ -61,7 +61,7 @@ namespace EvriTec.Core.Services
             new_handler.InterfaceType = typeof(TInterface);
             new_handler.MessageType = typeof(TMessage);
 
-            new_handler.Callbacks.Add(new Callback { Context = SynchronizationContext.Current, EventListener = notifyHandler });
+            new_handler.Callbacks.Add(new Callback { Context = SynchronizationContext.Current ?? new SynchronizationContext(), EventListener = notifyHandler });
 
             Topics.Add(new_handler);
         }
@@ -107,11 +107,11 @@ namespace EvriTec.Core.Services
         public void Notify<TMessage>(Object sender, TMessage message, bool sychronously = false)
         {
 
-            foreach (Topic topic in Topics)
+            foreach (Topic topic in Topics.ToArray())
             {
                 if (topic.MessageType.IsAssignableFrom(message.GetType()) && topic.InterfaceType.IsAssignableFrom(sender.GetType()))
                 {
-                    foreach (Callback callback in topic.Callbacks)
+                    foreach (Callback callback in topic.Callbacks.ToArray())
                     {
                         CallbackState state = new CallbackState { callback = callback, message = message, sender = sender };
                         SendOrPostCallback d = (s) =>

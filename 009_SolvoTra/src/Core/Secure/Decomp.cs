@@ -83,12 +83,12 @@ namespace SolvoTra.Core.Secure
         }
 
         /// <summary>
-        /// e.Result is null when Decomp failed or was cancelled, so handlers must accept a null
-        /// ramp.
+        /// The ramp is null when Decomp failed, threw or was cancelled, so handlers must accept a
+        /// null ramp.
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            OnFinished?.Invoke(e.Result as Ramp);
+            OnFinished?.Invoke(e.Error == null ? e.Result as Ramp : null);
         }
 
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
@@ -308,10 +308,18 @@ namespace SolvoTra.Core.Secure
                     out initialGrain))
                 {
                     // turn around
-                    if (forward && GrainResults.Count > 1)
+                    if (forward)
                     {
-                        // Remove the last grain for now since it might be a bad guess
-                        GrainResults.RemoveAt(GrainResults.Count - 1);
+                        // Remove the last grain for now since it might be a bad guess; a lone
+                        // starting grain stays and takes the first step as its size.
+                        if (GrainResults.Count > 1)
+                        {
+                            GrainResults.RemoveAt(GrainResults.Count - 1);
+                        }
+                        else
+                        {
+                            GrainResults[0].Size = deltaRhsInSamples;
+                        }
                         forward = false;
 
                         // Prepare to search again
@@ -489,6 +497,12 @@ namespace SolvoTra.Core.Secure
             // All function present content is accelerating
             this.PlayerType = ePlayerType.Acceleration;
 
+            // No grain is left inside the markers: nothing to trim, the grain count check rejects it.
+            if (GrainResults.Count == 0)
+            {
+                return;
+            }
+
             if (false == IsAccelerating)
             {
                 // Seems we are decelerating - reverse and trim for acceleration
@@ -500,8 +514,6 @@ namespace SolvoTra.Core.Secure
 
             // Try trimming off the start so we reaccelerate then trim off the end so we decelerate
             var sortedList = GrainResults.OrderBy(x => x.Size);
-            // Needs at least one grain; First on an empty sequence throws, e.g. when
-            // AdjustForMarkers removed every grain.
             int smallestSize = sortedList.First().Size;
             int largestSize = sortedList.Last().Size; 
 
