@@ -37,7 +37,7 @@ namespace REV.Utility
 
             PartialDocument pd = PartialDocument.OpenPartialDocument(file);
 
-            String outputPath = Path.GetDirectoryName(file) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(file);
+            String outputPath = Path.Combine(Path.GetDirectoryName(file), Path.GetFileNameWithoutExtension(file));
             outputPath += ".wav";
 
             WaveData data = pd.WaveData;

@@ -74,7 +74,7 @@ namespace REV.Utility
 
       PartialDoc = SolvoTra.Core.Data.PartialDocument.OpenPartialDocument(filename);
       // The debug waves are written into a folder named after the partial file, made here.
-      Directory.CreateDirectory(Path.GetDirectoryName(PartialDoc.FileName) + "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName));
+      Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(PartialDoc.FileName), Path.GetFileNameWithoutExtension(PartialDoc.FileName)));
       SampleRate = PartialDoc.Ramp.SampleingRate;
       WindowSize = Constants.KDefaultWindowSize;
 
@@ -84,7 +84,7 @@ namespace REV.Utility
       var directory = Path.GetDirectoryName(PartialDoc.FileName);
       // The result is written at the document's own sample rate, truncated to int.
       var outputWaveFile = SolvoTra.Core.WaveFile.CreateWave(new SolvoTra.Core.Wave.WaveData("", new float[][] { wave }, (int)SampleRate));
-      var outputWaveFilename = directory + @"\WaveFileResult.wav";
+      var outputWaveFilename = Path.Combine(directory, "WaveFileResult.wav");
       // The old result is deleted first so that WriteWaveFile always starts from a fresh file.
       if (File.Exists(outputWaveFilename))
       {
@@ -115,8 +115,8 @@ namespace REV.Utility
         // Only channel 0 is analysed.
         float[] pattern = PartialDoc.WaveData.MultiChannelData[0].Skip(grain.StartIndex).Take(grain.Size).ToArray();
 
-        var baseFileName = Path.GetDirectoryName(PartialDoc.FileName) + "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName) +
-          "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName);
+        var baseFileName = Path.Combine(Path.GetDirectoryName(PartialDoc.FileName), Path.GetFileNameWithoutExtension(PartialDoc.FileName),
+          Path.GetFileNameWithoutExtension(PartialDoc.FileName));
 
         // One grain is taken as one period, so its length sets the pitch; for example 441 samples
         // at 44100 Hz is 100 Hz.
@@ -152,9 +152,8 @@ namespace REV.Utility
             break;
           }
 
-          // Writing to index + 2 needs the spectrum to hold at least WindowSize / 2 + 3 bins when
-          // a harmonic falls right at Nyquist.
-          for (int j = -2; j <= 2; j++)
+          // Next to bin 0 and to Nyquist only the bins that the spectrum holds are taken.
+          for (int j = Math.Max(-2, -index); j <= 2 && index + j < spectrum.Length; j++)
           {
             fundamental[index + j] = spectrum[index + j];
           }
@@ -218,8 +217,8 @@ namespace REV.Utility
 
     protected int getNextRandom(int previous, int centre, int range)
     {
-      // Picks uniformly from centre-range..centre+range but never repeats previous; a negative
-      // result is clamped to 0, so the clamped value can still equal previous.
+      // Picks uniformly from centre-range..centre+range but never repeats previous; a result
+      // outside the grains is clamped to the first or last, so it can still equal previous.
       int next = random.Next() % (range * 2 + 1) + centre - range;
       while (next == previous)
       {
@@ -227,6 +226,7 @@ namespace REV.Utility
       }
 
       if (next < 0) next = 0;
+      if (next >= EngineContent.Count) next = EngineContent.Count - 1;
       return next;
     }
 
@@ -314,7 +314,7 @@ namespace REV.Utility
 
     /// <summary>
     /// Builds one segment as long as the current fundamental grain from resampled noise, and blends
-    /// its last kCrossFade samples into the next grain's noise.
+    /// its last kCrossFade samples (all of a shorter grain) into the next grain's noise.
     /// </summary>
     protected virtual float[] PlayGrain()
     {
@@ -338,11 +338,13 @@ namespace REV.Utility
       nextFundamentalNoise = RePitching.Process(nextFundamentalNoise, fundamental.Fundamental.Length);
       nextNoise = RePitching.Process(nextNoise, fundamental.Fundamental.Length);
 
-      var startIndex = fundamental.Fundamental.Length - kCrossFade;
-      for (int i = 0; i < kCrossFade; i++)
+      // A grain shorter than kCrossFade samples is blended over its whole length.
+      var crossFade = Math.Min(kCrossFade, fundamental.Fundamental.Length);
+      var startIndex = fundamental.Fundamental.Length - crossFade;
+      for (int i = 0; i < crossFade; i++)
       {
         // Linear blend; for example at i = 30 of 60 each noise gets half.
-        var progress = (float)i / kCrossFade;
+        var progress = (float)i / crossFade;
         var invProgress = 1 - progress;
 
 
@@ -364,8 +366,8 @@ namespace REV.Utility
 
 
     /// <summary>
-    /// Returns the first grain whose pitch (SampleRate / length) is above frequency, or -1 when
-    /// none is, so grains are taken to be in rising pitch order.
+    /// Returns the first grain whose pitch (SampleRate / length) is above frequency, or the last
+    /// when none is, so grains are taken to be in rising pitch order.
     /// </summary>
     protected int IndexOfFrequency(float frequency)
     {
@@ -381,7 +383,7 @@ namespace REV.Utility
 
         i++;
       }
-      return -1;
+      return EngineContent.Count - 1;
     }
 
     protected void SaveWaveFile(string fileNameWithoutExtension, string append, float[] data)
@@ -409,8 +411,8 @@ namespace REV.Utility
   }
 
   /// <summary>
-  /// Runs peak interpolation on a synthetic 100 Hz cosine; it returns no grains, so GenerateLoop
-  /// has to work on EngineContent as set elsewhere.
+  /// Runs peak interpolation on a synthetic 100 Hz cosine, then extracts the grains as RuntimeTest1
+  /// does; GenerateLoop plays grain 300 a hundred times.
   /// </summary>
   class RuntimeTest3 : RuntimeTest1
   {
@@ -441,7 +443,7 @@ namespace REV.Utility
 
       Spectrum.ParabolicPeakInterpolation(index, spectrum, SampleRate, WindowSize);
 
-      return null;
+      return base.ExtractFundamentals();
     }
 
     protected override float[] GenerateLoop()
@@ -483,7 +485,7 @@ namespace REV.Utility
 
       Spectrum.ParabolicPeakInterpolation(297, spectrum, SampleRate, WindowSize);
 
-      return null;
+      return base.ExtractFundamentals();
     }
 
     protected override float[] GenerateLoop()

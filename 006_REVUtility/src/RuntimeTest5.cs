@@ -37,8 +37,8 @@ namespace REV.Utility
       {
         float[] pattern = PartialDoc.WaveData.MultiChannelData[0].Skip(grain.StartIndex).Take(grain.Size).ToArray();
 
-        var baseFileName = Path.GetDirectoryName(PartialDoc.FileName) + "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName) +
-          "\\" + Path.GetFileNameWithoutExtension(PartialDoc.FileName) + string.Format("-{0:D3}", id);
+        var baseFileName = Path.Combine(Path.GetDirectoryName(PartialDoc.FileName), Path.GetFileNameWithoutExtension(PartialDoc.FileName),
+          Path.GetFileNameWithoutExtension(PartialDoc.FileName) + string.Format("-{0:D3}", id));
 
         var grainFrequency = (float)SampleRate / pattern.Length;
 
@@ -70,7 +70,7 @@ namespace REV.Utility
         {
           var currentHarmonicFrequency = currentGrainFrequency * i;
           var estimatedPeakIndex = (int)Math.Round(currentHarmonicFrequency / frequencyResolution, MidpointRounding.AwayFromZero);
-          if (estimatedPeakIndex > WindowSize / 2)
+          if (estimatedPeakIndex + 3 >= spectrum.Length)
           {
             break;
           }

@@ -126,10 +126,10 @@ namespace REV.Utility
                 
                 // The files go into a subfolder named after the partial file; with 100 skipped
                 // grains the first root is "<name>\<name>-100".
-                string fileRoot = System.IO.Path.GetDirectoryName(this.PartialDoc.FileName) + "\\" +
-                                  System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName) + "\\" +
+                string fileRoot = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.PartialDoc.FileName),
+                                  System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName),
                                   System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName) +
-                                  string.Format("-{0:D3}", eventBaseId);
+                                  string.Format("-{0:D3}", eventBaseId));
                 this.SaveWaveFile(fileRoot, "Root", data);
 
                 // downsample to window size

@@ -37,7 +37,7 @@ namespace REV.Utility
                 // this test and then fails in float.Parse.
                 if (match.Groups.Count > 1)
                 {
-                    var rpm = float.Parse(match.Groups[1].Value);
+                    var rpm = float.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
                     this.TimeLapse.Add(new System.Tuple<float, float>(time, rpm));
                     // Each row is taken as a fixed 45 ms step, whatever times the file itself
                     // holds.

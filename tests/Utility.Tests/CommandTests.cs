@@ -30,14 +30,14 @@ namespace REV.Tests
 
         public static float Frequency(double t) => (float)(20 + 18 * t);
 
-        public string WriteSweep(string name, float gain)
+        public string WriteSweep(string name, float gain, int rate = 11025, int seconds = 5, Func<double, float> frequency = null)
         {
-            const int rate = 11025;
-            var data = new float[5 * rate];
+            frequency = frequency ?? Frequency;
+            var data = new float[seconds * rate];
             double phase = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                phase += 2 * Math.PI * Frequency((double)i / rate) / rate;
+                phase += 2 * Math.PI * frequency((double)i / rate) / rate;
                 data[i] = gain * 0.1f * (float)Enumerable.Range(1, 20).Sum(k => Math.Sin(k * phase) / Math.Sqrt(k));
             }
 
@@ -169,24 +169,65 @@ namespace REV.Tests
                 Directory.GetFiles(In("remap")).Select(Path.GetFileName).OrderBy(x => x));
         }
 
-        /// <summary>runtimeTest3 and 4 stay as written: they build no grains and fail in GenerateLoop.</summary>
         [Theory]
-        [InlineData("runtimeTest1", true)]
-        [InlineData("runtimeTest2", true)]
-        [InlineData("runtimeTest3", false)]
-        [InlineData("runtimeTest4", false)]
-        [InlineData("runtimeTest5", true)]
-        [InlineData("runtimeTest5v2", true)]
-        [InlineData("runtimeTest5v3", true)]
-        [InlineData("runtimeTest6", true)]
-        public void RuntimeTestsWriteWaveFileResult(string command, bool writes)
+        [InlineData("runtimeTest1")]
+        [InlineData("runtimeTest2")]
+        [InlineData("runtimeTest3")]
+        [InlineData("runtimeTest4")]
+        [InlineData("runtimeTest5")]
+        [InlineData("runtimeTest5v2")]
+        [InlineData("runtimeTest5v3")]
+        [InlineData("runtimeTest6")]
+        public void RuntimeTestsWriteWaveFileResult(string command)
         {
             var result = In("WaveFileResult.wav");
             File.Delete(result);
             var (code, log) = Run(command, "file=" + files.Partial);
             Assert.Equal(0, code);
-            Assert.Equal(writes, File.Exists(result) && new FileInfo(result).Length > 10000);
-            Assert.Equal(!writes, log.Contains("Failed to run command. System.NullReferenceException"));
+            Assert.True(File.Exists(result) && new FileInfo(result).Length > 10000);
+            Assert.DoesNotContain("Failed to run command", log);
+        }
+
+        /// <summary>
+        /// A 20-40 Hz sweep, all of whose grains lie below the curve's 50 Hz top, and a 160-200 Hz
+        /// sweep at 8000 Hz, whose 40-sample grains put harmonic 20 at Nyquist and are shorter
+        /// than runtimeTest1's 60-sample crossfade.
+        /// </summary>
+        [Theory]
+        [InlineData("runtimeTest1", 11025, 5, 20f, 4f, "2.5")]
+        [InlineData("runtimeTest5v3", 11025, 5, 20f, 4f, "2.5")]
+        [InlineData("runtimeTest2", 8000, 1, 160f, 40f, "0.3")]
+        [InlineData("runtimeTest1", 8000, 1, 160f, 40f, "0.3")]
+        public void RuntimeTestsTakeGrainsAtTheEdges(string command, int rate, int seconds, float from, float slope, string time)
+        {
+            var name = command + "-edge";
+            var wave = files.WriteSweep(name + ".wav", 1f, rate, seconds, t => (float)(from + slope * t));
+            Run("analysis", "file=" + wave, "output=" + In(name + ".partial"), "windowSize=2048", "time=" + time);
+            var result = In("WaveFileResult.wav");
+            File.Delete(result);
+            var log = Run(command, "file=" + In(name + ".partial")).Item2;
+            Assert.DoesNotContain("Failed to run command", log);
+            Assert.True(File.Exists(result));
+        }
+
+        [Fact]
+        public void BareFileNamesWriteBesideTheInput()
+        {
+            var directory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(files.Dir);
+            try
+            {
+                File.Delete(In("tone.wav"));
+                File.Delete(In("WaveFileResult.wav"));
+                Run("partialDump", "file=tone.partial");
+                Run("runtimeTest5", "file=tone.partial");
+                Assert.True(File.Exists(In("tone.wav")));
+                Assert.True(File.Exists(In("WaveFileResult.wav")));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(directory);
+            }
         }
     }
 }
