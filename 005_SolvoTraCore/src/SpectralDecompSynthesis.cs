@@ -48,6 +48,7 @@ namespace SolvoTra.Core
     {
         private SpectralDecompSettings Settings { get; set; }
         private PartialDocument PartialDocument { get; set; }
+        private readonly System.Random rnd = new System.Random();
 
         public SpectralDecomp()
         {
@@ -94,13 +95,15 @@ namespace SolvoTra.Core
 
         void NormalizeLoops(List<SpectralLoop> loops)
         {
-            // One shared peak scales every loop, so their relative levels are kept.
+            // One shared peak magnitude scales every loop, so their relative levels are kept;
+            // loops that are all zero are left as they are.
             float max = 0;
             foreach (var loop in loops)
             {
-                var localMax = loop.Output.Max();
+                var localMax = loop.Output.Max(x => Math.Abs(x));
                 if (localMax > max) max = localMax;
             }
+            if (max == 0) return;
 
             foreach (var loop in loops)
             {
@@ -173,7 +176,6 @@ namespace SolvoTra.Core
         private List<Node> GeneratePeaks(WaveData waveData, Grain grain, bool allZeros)
         {
             var spectrum = Spectrum.GetSpectrum(waveData.MultiChannelData[0], grain.StartIndex + grain.Size / 2, grain.SizeFrequency, grain.SampleingRate, Settings.WindowSize, ref allZeros);
-            var rnd = new System.Random();
 
             List<Node> peaks = new List<Node>();
             for (int i = 1; i < spectrum.Length - 1; i++)

@@ -9,7 +9,7 @@ namespace SolvoTra.Core
         public static float CalculateStdDev(IEnumerable<float> values)
         {
             float ret = 0;
-            if (values.Count() > 0)
+            if (values.Count() > 1)
             {
                 //Compute the Average      
                 float avg = values.Average();

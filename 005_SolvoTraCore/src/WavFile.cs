@@ -65,7 +65,7 @@ namespace SolvoTra.Core
         {
             // The empty filename makes the constructor return early before loading, leaving the
             // properties for the initializer to set.
-            return new WaveFile("") { Data = waveData.MultiChannelData, SampleRate = waveData.SampleRate, Channels = waveData.Channels };
+            return new WaveFile("") { Data = waveData.MultiChannelData, SampleRate = waveData.SampleRate, Channels = waveData.Channels, Duration = waveData.Duration };
         }
 
 
@@ -110,9 +110,9 @@ namespace SolvoTra.Core
             foreach (float f in data)
             {
                 float s = (float)f;
-                // Scales -1..1 to 16-bit range; values beyond that range wrap in the cast instead
-                // of clamping. Output is 2 bytes per sample, little-endian.
-                short ss = (short)(s * 32767);
+                // Scales -1..1 to 16-bit range; values beyond that range are clipped. Output is 2
+                // bytes per sample, little-endian.
+                short ss = (short)(Math.Max(-1f, Math.Min(1f, s)) * 32767);
                 b.Write(ss);
             }
 

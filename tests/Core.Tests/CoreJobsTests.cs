@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
@@ -121,6 +123,15 @@ namespace REV.Tests
             Assert.InRange(manual.Fundamental, 109, 111);
             Assert.Equal(Enumerable.Range(1, 13), manual.Harmony.Keys.OrderBy(x => x));
             Assert.InRange(manual.Harmony[5].Node.Frequency, 548, 552);
+
+            // Up an octave: harmonic 2k becomes k and the odd ones are dropped.
+            manual.ShiftFundamental(1);
+            Assert.Equal(Enumerable.Range(1, 6), manual.Harmony.Keys.OrderBy(x => x));
+            Assert.InRange(manual.Harmony[2].Node.Frequency, 438, 442);
+            Assert.InRange(manual.Fundamental, 219, 221);
+
+            // The tone ends at 1 s: no partial is alive later, and the slice is empty.
+            Assert.Empty(HarmonicAnalysis.Analyse(f.Tone, 5f, 330, 3).Harmony);
         }
 
         [Fact]
@@ -140,6 +151,85 @@ namespace REV.Tests
             Assert.Same(opened.WaveData, opened.Ramp.WaveData);
             Assert.NotNull(opened.Cache);
             Assert.Equal(f.Sweep.Harmonics.Fundamental, opened.Harmonics.Fundamental);
+            Assert.Equal(0, opened.LargestFrame);
+        }
+
+        [Serializable]
+        class AnyEquality : IEqualityComparer<int>
+        {
+            public bool Equals(int x, int y) { return x == y; }
+            public int GetHashCode(int x) { return x; }
+        }
+
+        [Fact]
+        public void FilesHoldingOtherTypesAreRefused()
+        {
+            // A document whose harmonics dictionary carries a comparer of this assembly.
+            var document = new PartialDocument { Harmonics = new HarmonicSlice() };
+            document.Harmonics.Harmony = new Dictionary<int, HarmonicNode>(new AnyEquality());
+            var partial = Path.Combine(f.Folder, "othertype.partial");
+            CoreFixture.Save(document, partial);
+            Assert.Throws<SerializationException>(() => PartialDocument.OpenPartialDocument(partial));
+
+            var model = Path.Combine(f.Folder, "version.model");
+            CoreFixture.Save(new Version(1, 2), model);
+            Assert.Throws<SerializationException>(() => Model.LoadSessionFromFile(model));
+        }
+
+        [Fact]
+        public void AnalysisOfASilentWavReportsNoDocument()
+        {
+            var silent = Path.Combine(f.Folder, "silent.wav");
+            WaveFile.CreateWave(new WaveData("silent", new[] { new float[CoreFixture.SampleRate] }, CoreFixture.SampleRate)).WriteWaveFile(silent);
+            PartialDocument result = f.Tone;
+            var done = new ManualResetEventSlim();
+            Assert.True(new PartialAnalysis { Logger = CoreFixture.Log }.AnalyseWaveFile(silent, CoreFixture.WindowSize, doc => { result = doc; done.Set(); }, null));
+            Assert.True(done.Wait(30000));
+            Assert.Null(result);
+        }
+
+        [Fact]
+        public void MappingOntoAnotherWavLeavesTheSourceDocument()
+        {
+            var target = Path.Combine(f.Folder, "target.wav");
+            File.Copy(f.SweepPath, target);
+            var source = new PartialDocument { WaveData = f.Sweep.WaveData, Ramp = f.Ramp, Properties = new Properties { Name = "source" } };
+            var mapped = MapGrainRamp.Map(source, new WaveFile(target));
+            Assert.Equal("target", mapped.Properties.Name);
+            Assert.Equal("source", source.Properties.Name);
+        }
+
+        [Fact]
+        public void PitchedLeadInIsTheTwentySamplesBeforeTheGrain()
+        {
+            var wave = new WaveData("ramp", new[] { Enumerable.Range(0, 200).Select(i => (float)i).ToArray() }, 44100);
+            var grain = new AdjustedGrain { Grain = new Grain(44100) { StartIndex = 100, Size = 50 }, Frequency = 882 };
+            WaveData pitched, leadIn;
+            RePitching.WritePitchAdjustedWithCrossfade(grain, 1.5f, wave, out pitched, out leadIn);
+            Assert.Equal(30, leadIn.Length);
+            Assert.Equal(80f, leadIn[0][0]);
+            Assert.InRange(leadIn[0][29], 98f, 100f);
+        }
+
+        [Fact]
+        public void LoopsAreNormalizedByTheirLargestMagnitude()
+        {
+            var normalize = typeof(SolvoTra.Core.SpectralDecomp).GetMethod("NormalizeLoops", BindingFlags.NonPublic | BindingFlags.Instance);
+            var loops = new List<SolvoTra.Core.SpectralLoop> { new SolvoTra.Core.SpectralLoop { Output = new[] { 0.5f, -2f } }, new SolvoTra.Core.SpectralLoop { Output = new[] { -0.25f, 0f } } };
+            normalize.Invoke(new SolvoTra.Core.SpectralDecomp(), new object[] { loops });
+            Assert.Equal(new[] { 0.25f, -1f }, loops[0].Output);
+            Assert.Equal(new[] { -0.125f, 0f }, loops[1].Output);
+
+            var silent = new List<SolvoTra.Core.SpectralLoop> { new SolvoTra.Core.SpectralLoop { Output = new float[2] } };
+            normalize.Invoke(new SolvoTra.Core.SpectralDecomp(), new object[] { silent });
+            Assert.Equal(new float[2], silent[0].Output);
+        }
+
+        [Fact]
+        public void PcmClipsSamplesBeyondTheUnitRange()
+        {
+            var pcm = WaveFile.ConvertFloatToPCM(new[] { 1.01f, -1.01f, 0.5f });
+            Assert.Equal(new short[] { 32767, -32767, 16383 }, new[] { 0, 2, 4 }.Select(i => BitConverter.ToInt16(pcm, i)));
         }
 
         [Fact]
@@ -231,7 +321,7 @@ namespace REV.Tests
                 Assert.Equal(CoreFixture.WindowSize, results.Loops[i].Output.Length);
                 if (i > 0) Assert.True(results.Loops[i].Frequency >= results.Loops[i - 1].Frequency + 8);
             }
-            Assert.Equal(1f, results.Loops.Max(x => x.Output.Max()), 3);
+            Assert.Equal(1f, results.Loops.Max(x => x.Output.Max(Math.Abs)), 3);
 
             // Compiling with coherency rebuilds each grain through the spectrum: the first as it
             // was, the later ones blended with the one before, each with the grain's energy.

@@ -52,7 +52,7 @@ namespace SolvoTra.Core.Data
                 {
                     newMap[harmonic.Key * 2] = harmonic.Value;
                 }
-                else if (i == 1 && harmonic.Key != 1)
+                else if (i == 1 && harmonic.Key % 2 == 0)
                     newMap[harmonic.Key / 2] = harmonic.Value;
             }
             Harmony = newMap;

@@ -154,11 +154,12 @@ namespace SolvoTra.Core.Data
         /// <returns></returns>
         public static Model LoadSessionFromFile(string filename)
         {
-            var fs = File.OpenRead(filename);
-            var f = new BinaryFormatter();
-            
-            var retval = f.Deserialize(fs) as Model;
-            fs.Dispose();
+            Model retval;
+            using (var fs = File.OpenRead(filename))
+            {
+                var f = new BinaryFormatter { Binder = new DocumentBinder() };
+                retval = f.Deserialize(fs) as Model;
+            }
             retval.Filename = filename;
             return retval;
         }

@@ -118,7 +118,7 @@ namespace SolvoTra.Core.Data
             try
             {
                 fs = File.OpenRead(path);
-                var f = new BinaryFormatter();
+                var f = new BinaryFormatter { Binder = new DocumentBinder() };
                 var retval = f.Deserialize(fs) as PartialDocument;
                 retval.FileName = path;
                 return retval;
@@ -139,6 +139,8 @@ namespace SolvoTra.Core.Data
         [OnDeserialized()]
         private void FixupVersion(StreamingContext context)
         {
+            if (frames == null)
+                frames = new List<Frame>();
             if (WindowSize == 0)
                 WindowSize = Constants.KDefaultWindowSize;
             if (CompileOptions == null)

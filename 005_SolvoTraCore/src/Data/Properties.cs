@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace SolvoTra.Core.Data
 {
     [Serializable]
-    public class Properties
+    public class Properties : ICloneable
     {
         public Properties()
         {
@@ -19,5 +19,10 @@ namespace SolvoTra.Core.Data
         public int MaximumPartialTracking { get; set; }
         public float GrainPhase { get; set; }
         public RectangleF ZoomRectangle { get; set; }
+
+        public object Clone()
+        {
+            return this.MemberwiseClone();
+        }
     }
 }

@@ -42,9 +42,9 @@ namespace SolvoTra.Core.Process
                                                                   int harmonicIndex, Properties properties)
         {
             Dictionary<int, int> harmonies = new Dictionary<int, int>();
-            // This expects a non-empty list. With no partial alive at the given time there is no
-            // node to index.
+            // With no partial alive at the given time there is no node, and the slice is empty.
             int index = BinarySearch.SearchClosestIndex(nodes, x => x.Node.Frequency, freq);
+            if (index < 0) return new HarmonicSlice();
 
             float fund = nodes[index].Node.Frequency;
 

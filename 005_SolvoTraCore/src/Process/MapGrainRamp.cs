@@ -36,7 +36,7 @@ namespace SolvoTra.Core.Process
 
             newInputDoc.CompileOptions = inputDoc.CompileOptions;
 
-            newInputDoc.Properties = inputDoc.Properties;
+            newInputDoc.Properties = (Properties)inputDoc.Properties.Clone();
             newInputDoc.Properties.Name = Path.GetFileNameWithoutExtension(targetWaveFile.Filename);
 
             newInputDoc.WindowSize = inputDoc.WindowSize;

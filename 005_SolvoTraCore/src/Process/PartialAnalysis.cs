@@ -89,9 +89,9 @@ namespace SolvoTra.Core.Process
 
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // On cancellation, OnFinished is never called.
+            // On cancellation, OnFinished is never called; a failed analysis gives it null.
             if (e.Cancelled == true) return;
-            OnFinished(e.Result as PartialDocument);
+            OnFinished(e.Error == null ? e.Result as PartialDocument : null);
         }
 
         private void Worker_DoWork(object sender, DoWorkEventArgs e)

@@ -130,7 +130,7 @@ namespace SolvoTra.Core.Process
 			// The 20 samples before the grain start are stretched by pitch to form the lead-in;
 			// StartIndex must be at least that many samples.
 			samplesToExport = (int)Math.Round(pitch * 20, MidpointRounding.AwayFromZero);
-			WritePitchAdjusted(inWaveData, grainResult.Grain.StartIndex - samplesToExport, 20, samplesToExport, out crossFadeInPortion);
+			WritePitchAdjusted(inWaveData, grainResult.Grain.StartIndex - 20, 20, samplesToExport, out crossFadeInPortion);
 		}
 	}
 }
