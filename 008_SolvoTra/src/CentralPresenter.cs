@@ -234,9 +234,10 @@ namespace SolvoTra
 
         public void OnSaveDocument(string fileName)
         {
+            FileStream fs = null;
             try
             {
-                FileStream fs = File.OpenWrite(fileName);
+                fs = File.OpenWrite(fileName);
                 fs.SetLength(0);
 
                 PartialDocument.FileName = fileName;
@@ -252,6 +253,11 @@ namespace SolvoTra
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (fs != null)
+                    fs.Close();
             }
         }
 
@@ -314,11 +320,13 @@ namespace SolvoTra
 
         public void SaveSettings()
         {
-            FileStream fs = File.OpenWrite(@"UserSettings.xml");
-            fs.SetLength(0);
-            var serializer = new XmlSerializer(typeof(Settings));
-            serializer.Serialize(fs, Settings);
-            fs.Close();
+            using (FileStream fs = File.OpenWrite(@"UserSettings.xml"))
+            {
+                fs.SetLength(0);
+                var serializer = new XmlSerializer(typeof(Settings));
+                serializer.Serialize(fs, Settings);
+                fs.Close();
+            }
         }
 
         public float AbsoluteTime
@@ -834,6 +842,8 @@ namespace SolvoTra
             {
                 Synth = null;
                 Logger.LogException(LogLevel.Error, "Failed to start Synth.", e);
+                MainForm.Enabled = true;
+                return;
             }
             PartialDisplay.RePaint(eUpdateLayer.HighlingedGrain);
             mProgressBar.ShowDialog(MainDialog);
@@ -963,6 +973,7 @@ namespace SolvoTra
                         catch (Exception)
                         {
                             Logger.Error("Failed to delete file:" + grainFileName);
+                            i++;
                             continue;
                         }
                     }

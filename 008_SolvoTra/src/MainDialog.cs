@@ -188,7 +188,10 @@ namespace SolvoTra
             comboBoxEditWindowSize.SelectedItem = document.WindowSize;
             SpectrumPhaseView.DisplayPartialDoc(document);
 
-            floatTrackerGrainPhase.FloatValue = document.Properties.GrainPhase;
+            if (document.Properties != null)
+            {
+                floatTrackerGrainPhase.FloatValue = document.Properties.GrainPhase;
+            }
         }
 
         public CompileOptionsControl CompileOptionsControl
@@ -312,6 +315,10 @@ namespace SolvoTra
                 openDialog.Dispose();
 
                 Presenter.OnNewDocument(fileName, windowSize);
+            }
+            else
+            {
+                openDialog.Dispose();
             }
         }
 

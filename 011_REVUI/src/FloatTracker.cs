@@ -46,8 +46,11 @@ namespace REV.UI
 			set
 			{
 				_floatValue = value;
-				// Casting truncates, so 0.257 in the default range sets position 25.
+				// Casting truncates, so 0.257 in the default range sets position 25; the move does
+				// not come back through FloatTracker_ValueChanged, so 0.257 stays the value.
+				ValueChanged -= FloatTracker_ValueChanged;
 				Value = (int)(Properties.Maximum * (value - MinRange) / (MaxRange - MinRange));
+				ValueChanged += FloatTracker_ValueChanged;
 				if (DataBindings != null)
 				{
 					Binding binding = DataBindings["FloatValue"];

@@ -169,6 +169,10 @@ namespace REV.UI
                     }
                     FloatValueChangedHandler _FloatValueDelegate = _FloatValueChanged;
                     if (_FloatValueDelegate != null) _FloatValueDelegate(this, _floatValue);
+                    // The slider follows without announcing the value a second time.
+                    floatTracker1.FloatValueChanged -= floatTracker1_FloatValueChanged;
+                    floatTracker1.FloatValue = f;
+                    floatTracker1.FloatValueChanged += floatTracker1_FloatValueChanged;
                     // Rewriting the text from the parsed number normalizes how it is shown, so
                     // "0.50" becomes "0.5".
                     textEdit1.Text = f.ToString();

@@ -49,28 +49,28 @@ namespace REVManagedWWise
 
 			if (software == null || !software.GetSubKeyNames().ToList().Contains("SolvoTra"))
 			{
-				error = "Failed to find SolvoTra Registry.\\n" + errorMessage;
+				error = "Failed to find SolvoTra Registry.\n" + errorMessage;
 				return 1;
 			}
 
 			RegistryKey reg = software.OpenSubKey("SolvoTra");
 			if (reg == null)
 			{
-				error = "Failed to find SolvoTra regitry.\\n" + errorMessage;
+				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
 				return 1;
 			}
 
 			RegistryKey reg2 = reg.OpenSubKey("REV");
 			if (reg2 == null)
 			{
-				error = "Failed to find SolvoTra regitry.\\n" + errorMessage;
+				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
 				return 1;
 			}
 
 			InstallFolder = (string)reg2.GetValue("Location");
 			if (InstallFolder == null)
 			{
-				error = "Failed to find a Location key in the registry.\\n" + errorMessage;
+				error = "Failed to find a Location key in the registry.\n" + errorMessage;
 				return 1;
 			}
 

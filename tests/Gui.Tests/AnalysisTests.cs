@@ -328,6 +328,12 @@ namespace REV.Gui.Tests
                 rev.Central.ClosePartialDocument();
                 Assert.Null(rev.Document);
                 Assert.True(rev.Dialog.Lockdown);
+
+                // a document without properties is shown as well
+                var bare = PartialDocument.OpenPartialDocument(copy);
+                bare.Properties = null;
+                rev.Dialog.DisplayPartialDoc(bare);
+                Assert.False(rev.Dialog.Lockdown);
             }
         }
 

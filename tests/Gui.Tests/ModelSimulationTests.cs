@@ -264,6 +264,37 @@ namespace REV.Gui.Tests
             }
         }
 
+        /// <summary>
+        /// Start pressed twice while the simulation file builds builds it once and runs one
+        /// simulator; a tab switch while it builds leaves none running.
+        /// </summary>
+        [Fact]
+        public void StartWhileBuildingRunsOneSimulatorAndATabSwitchStopsIt()
+        {
+            using (var app = new App(f.Folder))
+            {
+                var made = new System.Collections.Generic.List<Simulator>();
+                EvriTec.Core.Unity.UnityContainer.RegisterFactory<Simulator>(c => { var s = new Simulator(); made.Add(s); return s; });
+                Func<bool> built = () => !Application.OpenForms.OfType<ProgressBarForm>().Any();
+                app.Models.AssignAccel(f.Partial);
+                app.Central.ActivateSimulationTab();
+                var start = App.Find<Button>(app.SimulationTab, "buttonStart");
+                start.PerformClick();
+                start.PerformClick();
+                Assert.Single(Application.OpenForms.OfType<ProgressBarForm>());
+                Assert.True(App.PumpUntil(built));
+                Assert.True(app.SimulationTab.Playing);
+                Assert.Single(made, x => x.IsRunning);
+
+                start.PerformClick();
+                start.PerformClick();
+                app.Central.ActivateModelTab();
+                Assert.True(App.PumpUntil(built));
+                Assert.False(app.SimulationTab.Playing);
+                Assert.DoesNotContain(made, x => x.IsRunning);
+            }
+        }
+
         [Fact]
         public void ExportWritesEachEntryWithItsOwnSettings()
         {
@@ -307,6 +338,8 @@ namespace REV.Gui.Tests
                 documentDialog.Shown += (s, e) =>
                 {
                     App.Find<Button>(documentDialog, "buttonNewEntry").PerformClick();
+                    App.Find<Button>(documentDialog, "buttonNewEntry").PerformClick();
+                    App.Find<Button>(documentDialog, "buttonDelete").PerformClick();
                     documentDialog.Entries[0].RelativePath = "out/sweep.grain";
                     documentDialog.Entries[0].SampleRate = 11025;
                     App.Find<Button>(documentDialog, "buttonExport").PerformClick();
@@ -316,6 +349,7 @@ namespace REV.Gui.Tests
                 bytes = File.ReadAllBytes(Path.Combine(f.Folder, "out", "sweep.grain"));
                 Assert.Equal("GRN1", Id(bytes, 0));
                 Assert.Equal(11025, BitConverter.ToInt32(bytes, 32));
+                Assert.Single(app.Central.PartialDocument.ExportEntries);
             }
         }
 

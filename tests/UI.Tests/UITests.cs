@@ -55,6 +55,32 @@ namespace UI.Tests
             }
         }
 
+        /// <summary>
+        /// A value between two slider steps is kept as given and announced once; a number typed
+        /// into the slider's box moves the slider too.
+        /// </summary>
+        [Fact]
+        public void FloatTrackerAndSliderTexteditKeepTheValueAndTheSliderTogether()
+        {
+            var tracker = new FloatTracker();
+            int changes = 0;
+            tracker.FloatValueChanged += (s, e) => changes++;
+            tracker.FloatValue = 0.257f;
+            Assert.Equal(0.257f, tracker.FloatValue);
+            Assert.Equal(25, tracker.Value);
+            Assert.Equal(1, changes);
+
+            var slider = new SliderTextedit();
+            var announced = new System.Collections.Generic.List<float>();
+            slider.OnFloatValueChanged += (s, v) => announced.Add(v);
+            var text = slider.Controls.Find("textEdit1", true).First();
+            text.Text = "0.5";
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(text, new object[] { new KeyEventArgs(Keys.Return) });
+            Assert.Equal(0.5f, slider.FloatValue);
+            Assert.Equal(new[] { 0.5f }, announced);
+            Assert.Equal(50, ((FloatTracker)slider.Controls.Find("floatTracker1", true).First()).Value);
+        }
+
         [Fact]
         public void RegisterCollectsToolTipControlsTheContainerBuilds()
         {

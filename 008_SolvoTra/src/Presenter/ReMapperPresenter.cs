@@ -52,6 +52,7 @@ namespace SolvoTra.Presenter
                     masterSlavePitchRemapper.ExportRemappedFiles(sampleControl.MasterRamp,
                             sampleControl.SlaveRamps.ToArray(), Settings.LastFolderPitchRemapper + "\\", Settings.ClipEdgesWithRemapper);
                 }
+                sampleControl.Dispose();
             }
             catch (Exception ex)
             {

@@ -63,6 +63,12 @@ namespace SolvoTra.Presenter
 
         Simulator Simulation;
 
+        /// <summary>
+        /// The worker building the simulation file for the pending start; StopSimulation clears
+        /// it, so a stopped start creates no simulator when its build completes.
+        /// </summary>
+        BackgroundWorker Starting;
+
         #endregion
 
         [InjectionMethod]
@@ -330,11 +336,16 @@ namespace SolvoTra.Presenter
                 Simulation = null;
             }
 
+            Starting = null;
             Control.SetSimulationStatus(false);
         }
 
         public void StartSimulation()
         {
+            // A start while the file still builds is the pending start.
+            if (Starting != null)
+                return;
+
             if (Simulation != null)
                 StopSimulation();
 
@@ -356,6 +367,7 @@ namespace SolvoTra.Presenter
             progressBar.Show();
 
             var worker = new BackgroundWorker();
+            Starting = worker;
             // On failure e.Result stays null, and the completed handler then skips creating a
             // simulator.
             worker.DoWork += (sender, e) =>
@@ -384,13 +396,15 @@ namespace SolvoTra.Presenter
                     progressBar.Dispose();
                     progressBar = null;
 
+                    if (Starting != worker)
+                        return;
+                    Starting = null;
                     if (e.Result == null)
                         return;
                     var header = e.Result as AccelDecelModelFileHeader;
                     var simulation = UnityContainer.Resolve<Simulator>();
                     simulation.PrintPhysicsOutput = Control.PrintPhysicsOutput;
-                    // Uses Model as it is at completion time, which may have changed since the
-                    // worker started.
+                    // Model is the one the worker started with: PresentModel stops this start.
                     simulation.Init(Control.Handle, Model, header);
                     Simulation = simulation;
                     Control.SetSimulationStatus(true);
