@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
-using NORNERIO.Wwise;
+using AK.Wwise;
 using SolvoTra.WWise;
 using REVManagedWWise;
 

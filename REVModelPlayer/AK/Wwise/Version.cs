@@ -1,4 +1,4 @@
-namespace NORNERIO.Wwise
+namespace AK.Wwise
 {
     using System;
 

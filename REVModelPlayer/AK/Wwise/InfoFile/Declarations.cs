@@ -1,4 +1,4 @@
-namespace NORNERIO.Wwise.InfoFile
+namespace AK.Wwise.InfoFile
 {
     public struct Declarations
     {

@@ -1,4 +1,4 @@
-namespace NORNERIO.Wwise.InfoFile
+namespace AK.Wwise.InfoFile
 {
 	using System;
 	using System.Collections;
