@@ -95,12 +95,12 @@ internal static partial class Module1
         *((byte*)s + StateFlagOffset) = (byte)(dragging ? 1 : 0);
     }
 
-    internal static unsafe void modelicaIntegrationWWise_Share_OnEngineSimulationControlDataChanged(REVModelPlayerPlugin* s, EngineSimulationControlDataChanged data)
+    internal static unsafe void OnEngineSimulationControlDataChanged(REVModelPlayerPlugin* s, EngineSimulationControlDataChanged data)
     {
         SetControlDataField(GetEngineSimControl((EngineSimHandle*)((byte*)s + EngineSimOffset)), data);
     }
 
-    internal static unsafe void modelicaIntegrationWWise_Share_OnModelControlDataChanged(REVModelPlayerPlugin* s, ModelControlDataChanged data)
+    internal static unsafe void OnModelControlDataChanged(REVModelPlayerPlugin* s, ModelControlDataChanged data)
     {
         SetControlDataField(GetAccelDecelControl((AccelDecelHandle*)((byte*)s + AccelDecelOffset)), data);
     }

@@ -34,7 +34,7 @@ namespace SolvoTra.WWise
         {
             if ( sender != this )
             {
-                Module1.modelicaIntegrationWWise_Share_OnEngineSimulationControlDataChanged( modelPlugin, data );
+                Module1.OnEngineSimulationControlDataChanged( modelPlugin, data );
             }
         }
 
@@ -43,7 +43,7 @@ namespace SolvoTra.WWise
         {
             if (sender != this )
             {
-                Module1.modelicaIntegrationWWise_Share_OnModelControlDataChanged( modelPlugin, data );
+                Module1.OnModelControlDataChanged( modelPlugin, data );
             }
         }
 
