@@ -379,11 +379,11 @@ internal static partial class Module1
         }
     }
 
-    internal static unsafe void SetThrottleBrake(REVModelPlayerPlugin* s, float throttle, float lBreak)
+    internal static unsafe void SetThrottleBrake(REVModelPlayerPlugin* s, float throttle, float brake)
     {
         // Pedal input switches to the physics mode, replacing any direct RPM/load input.
         SetPlaybackMethod(ePlaybackMethod.SAMPLETOTRACKACCELDECEL);
-        SetThrottleLoad(throttle, lBreak);
+        SetThrottleLoad(throttle, brake);
     }
 
     internal static unsafe AK.Hash32* ComputeHash(REVModelPlayerPlugin* s, AK.Hash32* result)
