@@ -151,7 +151,7 @@ internal static partial class Module1
         *(float*)(p + 60) = 0.5f;
         *(float*)(p + 64) = 0.6f;
         *(short*)p = 1;
-        *(short*)(p + 2) = 68;
+        *(short*)(p + 2) = EngineControlDataSize;
         return s;
     }
 
