@@ -138,9 +138,9 @@ namespace SolvoTra.WWise
         {
             if (this.initialized)
             {
-                INotificationManager unityContainer = Unity.UnityContainer.Resolve<INotificationManager>();
+                INotificationManager notificationManager = Unity.UnityContainer.Resolve<INotificationManager>();
 
-                unityContainer.RemoveInterest(this);
+                notificationManager.RemoveInterest(this);
 
                 this.initialized = false;
             }
