@@ -19,7 +19,7 @@ internal partial class ListenerProxy : IDisposable
         Logger.NewMessageEvent -= OnNewMessage;
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool t)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
     }
 
