@@ -80,7 +80,7 @@ namespace REV.Interface
 
         void LaunchMasterSlaveRemapper();
 
-        void ShiftFundamental(int i);
+        void ShiftFundamental(int direction);
 
         void OnClickExport();
 

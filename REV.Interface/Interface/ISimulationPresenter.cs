@@ -23,12 +23,12 @@ namespace REV.Interface
         void OnScrubberChangePosition(PointF location);
 
 
-        void OnUsePresetEngineControlData(string s);
+        void OnUsePresetEngineControlData(string presetName);
 
         void OnSave();
 
         void StartSimulation();
-        void OverwritePreset(string toString);
+        void OverwritePreset(string presetName);
         void OnPrintPhysicsOutputClicked();
     }
 }
