@@ -845,7 +845,7 @@ namespace SolvoTra
                 MainForm.Enabled = true;
                 return;
             }
-            PartialDisplay.RePaint(eUpdateLayer.HighlingedGrain);
+            PartialDisplay.RePaint(eUpdateLayer.HighlightedGrain);
             mProgressBar.ShowDialog(MainDialog);
         }
 

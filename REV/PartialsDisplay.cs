@@ -211,7 +211,7 @@ namespace SolvoTra
         {
             scrubTime = message.AbsoluteTime;
             highlightedGrain = message.Grain;
-            RePaint(eUpdateLayer.HighlingedGrain);
+            RePaint(eUpdateLayer.HighlightedGrain);
         }
 
         #endregion

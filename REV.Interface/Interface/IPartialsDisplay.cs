@@ -7,7 +7,7 @@ namespace REV.Interface
     /// Everything aliases TonalPartials, so both share value 1; Max only marks the count of layers
     /// and is not a real layer.
     /// </summary>
-    public enum eUpdateLayer { None, TonalPartials, Everything = TonalPartials, HighlightedPartials, GranularTrack, Markers, HighlingedGrain, HarmonicSelection, DrawRectangle, ScrubLine, Max };
+    public enum eUpdateLayer { None, TonalPartials, Everything = TonalPartials, HighlightedPartials, GranularTrack, Markers, HighlightedGrain, HarmonicSelection, DrawRectangle, ScrubLine, Max };
 
     public interface IPartialsDisplay
     {
