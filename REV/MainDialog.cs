@@ -447,7 +447,7 @@ namespace SolvoTra
             // DelayedReactionManager instead of NotificationManager.
             Settings.Contrast = contrast;
 
-            var changed = new ChangeContract {Contrast = contrast};
+            var changed = new ChangeContrast {Contrast = contrast};
 
             DelayedReactionManager.OnRegisterNotifcationCallback(
                 this, new DelayMessage(200, changed), true);

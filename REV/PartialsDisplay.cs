@@ -19,7 +19,7 @@ namespace SolvoTra
     /// The analysis tab's drawing plane: time across, frequency up, within ZoomRectangle (fractions
     /// of the document's duration, and of Constants.KMaxFreq counted down from the top, as
     /// PartialAnalysis.PostParseStatistics sets it). It draws the partials (contrast from
-    /// ChangeContract), the tagged harmonics, the ramp's grains, the markers and the scrub line.
+    /// ChangeContrast), the tagged harmonics, the ramp's grains, the markers and the scrub line.
     /// Left click scrubs (or tags after StartTagging), a left drag zooms, a double click unzooms,
     /// the right button opens the edit menu; the keys are listed in that menu.
     /// </summary>
@@ -119,7 +119,7 @@ namespace SolvoTra
                 contrast = Settings.Contrast;
             }
             NotificationManager.RegisterInterest<object, StartTagging>(OnStartTagging);
-            NotificationManager.RegisterInterest<object, ChangeContract>(OnChangeContract);
+            NotificationManager.RegisterInterest<object, ChangeContrast>(OnChangeContract);
             NotificationManager.RegisterInterest<object, SetMarkerLocation>(OnSetMarkerLocation);
             NotificationManager.RegisterInterest<object, SetScrubLocation>(OnSetScrubLocation);
             NotificationManager.RegisterInterest<object, GrainPlayersPositionChanged>(OnGrainPlayersPositionChanged);
@@ -189,7 +189,7 @@ namespace SolvoTra
             }
         }
 
-        private void OnChangeContract(object sender, ChangeContract message)
+        private void OnChangeContract(object sender, ChangeContrast message)
         {
             contrast = message.Contrast;
             RePaint(eUpdateLayer.TonalPartials);

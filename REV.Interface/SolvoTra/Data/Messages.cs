@@ -12,7 +12,7 @@ namespace SolvoTra.Data.Messages
     /// <summary>
     /// The display contrast changed; Contrast is the slider position over its maximum (0..1).
     /// </summary>
-    public class ChangeContract
+    public class ChangeContrast
     {
         public float Contrast { get; set; }
     }
