@@ -60,12 +60,12 @@ namespace REV.UI
 
         private void gridViewGearRatios_CellValueChanging(object sender, DevExpress.XtraGrid.Views.Base.CellValueChangedEventArgs e)
         {
-            float dummy = 0;
+            float ratio = 0;
             // Text that does not parse is ignored. Valid values reach ControlData while the cell
             // is still being edited.
-            if (float.TryParse(e.Value.ToString(), out dummy))
+            if (float.TryParse(e.Value.ToString(), out ratio))
             {
-                ControlData.SetGearRatio(e.RowHandle, dummy);
+                ControlData.SetGearRatio(e.RowHandle, ratio);
             }
 
         }

@@ -42,8 +42,8 @@ namespace REV.UI
         /// </summary>
         protected override void Initialize()
         {
-            var extension = new ToolTipBuilderStrategy(Container, ToolTipHelper);
-            Context.Strategies.Add(extension, UnityBuildStage.PostInitialization);
+            var strategy = new ToolTipBuilderStrategy(Container, ToolTipHelper);
+            Context.Strategies.Add(strategy, UnityBuildStage.PostInitialization);
         }
 
         #endregion Override methods
