@@ -12,10 +12,10 @@ namespace REV.UI
 {
     public partial class Scrubber : DevExpress.XtraEditors.XtraUserControl
     {
-        public delegate void IncrementHander(object sender, REV.Enums.IncrementType incrementType);
+        public delegate void IncrementHandler(object sender, REV.Enums.IncrementType incrementType);
         public delegate void UpdatePositionHandler(object sender, PointF location);
 
-        public event IncrementHander OnClickIncrement;
+        public event IncrementHandler OnClickIncrement;
         public event UpdatePositionHandler OnChangePosition;
 
         bool mouseDown = false;
@@ -68,7 +68,7 @@ namespace REV.UI
         /// <summary>
         /// Handler to fire an increment.
         /// </summary>
-        private void SimpleButtonIncrement(object sender, EventArgs e)
+        private void simpleButtonIncrement_Click(object sender, EventArgs e)
         {
             InvokeOnClickIncrement(Enums.IncrementType.Increase);
         }
