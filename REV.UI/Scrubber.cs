@@ -103,8 +103,8 @@ namespace REV.UI
 
             // For example, x=334 on a panel 668 wide gives 0.5, and x=700 during a drag gives
             // about 1.05, which is clamped below.
-            retval.X = ((float)mousePosition.X / (float)panelControlDrawingScrubber.ClientSize.Width);
-            retval.Y = ((float)mousePosition.Y / (float)panelControlDrawingScrubber.ClientSize.Height);
+            retval.X = ((float)mousePosition.X / panelControlDrawingScrubber.ClientSize.Width);
+            retval.Y = ((float)mousePosition.Y / panelControlDrawingScrubber.ClientSize.Height);
 
             // Keeps both fractions within 0 to 1 when the pointer is dragged outside the panel.
             if (retval.X > 1) retval.X = 1; if (retval.X < 0) retval.X = 0;
@@ -156,7 +156,7 @@ namespace REV.UI
             Rectangle clientRect = panelControlDrawingScrubber.DisplayRectangle;
             // Turns the fractions back into pixels: X 0.5 on a width of 668 draws at 334. The 3 by
             // 3 marker has its top-left corner there.
-            origin = new Point((int)(clientRect.Width * scrubLocation.X), (int)((float)panelControlDrawingScrubber.DisplayRectangle.Height * scrubLocation.Y));
+            origin = new Point((int)(clientRect.Width * scrubLocation.X), (int)(clientRect.Height * scrubLocation.Y));
 
             e.Graphics.DrawEllipse(Pens.Red, origin.X, origin.Y, 3, 3);
         }
