@@ -205,21 +205,21 @@ namespace SolvoTra.Core.Secure
         /// MaximumPartialTracking inclusive, so every call yields the same count and order for
         /// equal properties.
         /// </summary>
-        public static List<EnergyNode> GetHarmonicEnergy(PartialDocument PartialDocument, Complex[] spectralData,
+        public static List<EnergyNode> GetHarmonicEnergy(PartialDocument partialDocument, Complex[] spectralData,
             float hintFundamental)
         {
             List<EnergyNode> foundEnergies = new List<EnergyNode>();
 
-            float fftFreqDelta = (spectralData.Length * 2) / (float)PartialDocument.WaveData.SampleRate;
+            float fftFreqDelta = (spectralData.Length * 2) / (float)partialDocument.WaveData.SampleRate;
 
-            for (int k = PartialDocument.Properties.MinimumPartialTracking; k <= PartialDocument.Properties.MaximumPartialTracking; k++)
+            for (int k = partialDocument.Properties.MinimumPartialTracking; k <= partialDocument.Properties.MaximumPartialTracking; k++)
             {
                 Node foundNode;
                 bool guess = false;
 
                 // When no peak is found near the harmonic, the nearest clamped bin is used at the
                 // exact expected frequency and the node is flagged as a guess.
-                if (false == SearchForPeakIndex(spectralData, hintFundamental * k, PartialDocument.WaveData.SampleRate, out foundNode))
+                if (false == SearchForPeakIndex(spectralData, hintFundamental * k, partialDocument.WaveData.SampleRate, out foundNode))
                 {
                     int foundIndex = (int)(hintFundamental * k * fftFreqDelta);
                     foundIndex = Math.Max(0, Math.Min(foundIndex, spectralData.Length - 1));
@@ -272,17 +272,17 @@ namespace SolvoTra.Core.Secure
                 return false;
             }
 
-            Grain initialGrain = new Grain(PartialDocument.WaveData.SampleRate);
-            initialGrain.StartIndex = indexSample;
-            initialGrain.Energies = GetHarmonicEnergy(PartialDocument, spectralData, HarmonicSlice.Fundamental);
-            initialGrain.Spectrum = spectralData;
-            GrainResults.Add(initialGrain);
+            Grain newGrain = new Grain(PartialDocument.WaveData.SampleRate);
+            newGrain.StartIndex = indexSample;
+            newGrain.Energies = GetHarmonicEnergy(PartialDocument, spectralData, HarmonicSlice.Fundamental);
+            newGrain.Spectrum = spectralData;
+            GrainResults.Add(newGrain);
 
-            Grain lastGrain = initialGrain;
+            Grain lastGrain = newGrain;
             bool forward = true;
             // First step is one period of the measured pitch, e.g. 44100 / 220 Hz gives 200
             // samples.
-            int deltaRhsInSamples = (int)(PartialDocument.WaveData.SampleRate / lastGrain.WeightedFrequency);
+            int stepInSamples = (int)(PartialDocument.WaveData.SampleRate / lastGrain.WeightedFrequency);
             // Boundaries hold fractions of the file, e.g. 0.1 and 0.9 of 100000 samples give 10000
             // and 90000.
             int endSample = (int)(this.PartialDocument.Boundaries[1] * PartialDocument.WaveData.Length);
@@ -295,7 +295,7 @@ namespace SolvoTra.Core.Secure
                     return false;
                 }
 
-                indexSample = lastGrain.StartIndex + ((forward ? 1 : -1) * deltaRhsInSamples);
+                indexSample = lastGrain.StartIndex + ((forward ? 1 : -1) * stepInSamples);
 
                 // Half the analysis length must fit inside the marked region on the side of
                 // travel, otherwise that direction is finished.
@@ -305,7 +305,7 @@ namespace SolvoTra.Core.Secure
                     PartialDocument.WaveData.MultiChannelData[0],
                     indexSample,
                     lastGrain,
-                    out initialGrain))
+                    out newGrain))
                 {
                     // turn around
                     if (forward)
@@ -318,14 +318,14 @@ namespace SolvoTra.Core.Secure
                         }
                         else
                         {
-                            GrainResults[0].Size = deltaRhsInSamples;
+                            GrainResults[0].Size = stepInSamples;
                         }
                         forward = false;
 
                         // Prepare to search again
                         lastGrain = GrainResults[0];
                         indexSample = lastGrain.StartIndex;
-                        deltaRhsInSamples = lastGrain.Size;
+                        stepInSamples = lastGrain.Size;
                         continue;
                     }
 
@@ -347,28 +347,28 @@ namespace SolvoTra.Core.Secure
                 {
                     // Forward: the previous grain's size becomes the gap to the new grain, and
                     // that gap predicts the next step.
-                    lastGrain.Size = initialGrain.StartIndex - lastGrain.StartIndex;
-                    deltaRhsInSamples = lastGrain.Size;
+                    lastGrain.Size = newGrain.StartIndex - lastGrain.StartIndex;
+                    stepInSamples = lastGrain.Size;
 
-                    GrainResults.Add(initialGrain);
+                    GrainResults.Add(newGrain);
                 }
                 else
                 {
                     // Backward: the new grain's size is the gap up to the grain that follows it.
-                    initialGrain.Size = lastGrain.StartIndex - initialGrain.StartIndex;
-                    deltaRhsInSamples = initialGrain.Size;
+                    newGrain.Size = lastGrain.StartIndex - newGrain.StartIndex;
+                    stepInSamples = newGrain.Size;
 
-                    GrainResults.Insert(0, initialGrain);
+                    GrainResults.Insert(0, newGrain);
                 }
 
-                lastGrain = initialGrain;
+                lastGrain = newGrain;
 
                 if (null != Worker)
                 {
                     Worker.ReportProgress(0, new ProgressChangedUserState
                         {
                             Count = GrainResults.Count,
-                            Grain = initialGrain,
+                            Grain = newGrain,
                             Title = "Tracking"
                         });
                 }
@@ -449,18 +449,18 @@ namespace SolvoTra.Core.Secure
         /// </summary>
         private void AverageSteps()
         {
-            List<Grain> initialGrains = new List<Grain>();
+            List<Grain> recentGrains = new List<Grain>();
             List<int> sizes = new List<int>();
             foreach (Grain grain in GrainResults)
             {
-                initialGrains.Add(grain);
+                recentGrains.Add(grain);
 
-                if (initialGrains.Count > 5)
+                if (recentGrains.Count > 5)
                 {
-                    initialGrains.RemoveAt(0);
+                    recentGrains.RemoveAt(0);
                 }
 
-                sizes.Add((int)initialGrains.Average(x => x.Size));
+                sizes.Add((int)recentGrains.Average(x => x.Size));
             }
 
             int i = 0;
@@ -625,7 +625,7 @@ namespace SolvoTra.Core.Secure
             SpectralSample min, SpectralSample max, int searchDensity, Grain lastFoundGrain)
         {
             List<SpectralSample> searchDomain = new List<SpectralSample>(searchDensity);
-            int minIdx = min.Index;
+            int lastIndex = min.Index;
             searchDomain.Add(min);
 
             for (int i = 1; i < searchDensity - 1; i++)
@@ -634,12 +634,12 @@ namespace SolvoTra.Core.Secure
 
                 // Points that round to the same sample are skipped, so the domain may hold fewer
                 // than searchDensity entries.
-                if (minIdx == perturbedSearchIndex)
+                if (lastIndex == perturbedSearchIndex)
                 {
                     continue;
                 }
 
-                minIdx = perturbedSearchIndex;
+                lastIndex = perturbedSearchIndex;
                
                 SpectralSample currentSearch;
 
