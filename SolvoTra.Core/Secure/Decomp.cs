@@ -694,7 +694,7 @@ namespace SolvoTra.Core.Secure
 
             if (minSearchIndex == 0 || minSearchIndex == (searchDensity - 1))
             {
-                if (searchDensity > MaxSearchDensityMultiplier)
+                if (searchDensity > MaxSearchDensity)
                 {
                     if (null != _logger)
                     {
@@ -717,7 +717,7 @@ namespace SolvoTra.Core.Secure
 
         public static float kInitialDrift = 0.05f;
         public static int kInitialSearchDensity = 21;
-        public static int MaxSearchDensityMultiplier = 320;
+        public static int MaxSearchDensity = 320;
         
         public static bool FindEnergyMinimum(PartialDocument partialDocument, float[] waveData,
             int hintIndex, Grain lastFoundGrain, out Grain foundGrain)
