@@ -158,10 +158,10 @@ namespace SolvoTra.Core.Secure
 
             foundNode = new Node();
             int indexFound = (int)(freq * freqDelta);
-            int start = indexFound - 3;
+            int start = indexFound - Constants.KBinSearchWidth;
             // Start at 1 and end at Length - 2 so the i - 1 and i + 1 neighbours are always in range.
             start = Math.Max(1, start);
-            int end = indexFound + 3;
+            int end = indexFound + Constants.KBinSearchWidth;
             end = Math.Min(end, spectralData.Length - 2);
 
             Node? localNode = null;
