@@ -78,8 +78,7 @@ namespace SolvoTra.Core.Secure
 
         private void OnProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            ProgressChangedUserState userstate = e.UserState as ProgressChangedUserState;
-            OnUpdateDecomp?.Invoke(userstate);
+            OnUpdateDecomp?.Invoke(e.UserState as ProgressChangedUserState);
         }
 
         /// <summary>
@@ -154,7 +153,7 @@ namespace SolvoTra.Core.Secure
         {
             // Bins per hertz: the spectrum holds half the FFT length, so e.g. 1024 bins at 44100
             // Hz give 2048/44100, about 0.046 bins per hertz.
-            float freqDelta = ((float)(spectralData.Length * 2) / sampleRate);
+            float freqDelta = spectralData.Length * 2 / sampleRate;
 
             foundNode = new Node();
             int indexFound = (int)(freq * freqDelta);
@@ -388,7 +387,7 @@ namespace SolvoTra.Core.Secure
 
             // waveData is passed out and refilled for each grain before being added to the
             // cache.
-            WaveData waveData = default(WaveData);
+            WaveData waveData;
 
             foreach(var adjustedGrain in adjustedGrains)
             {
@@ -630,7 +629,7 @@ namespace SolvoTra.Core.Secure
 
             for (int i = 1; i < searchDensity - 1; i++)
             {
-                int perturbedSearchIndex = (int)(((float)i / (float)searchDensity) * (max.Index - min.Index)) + min.Index;
+                int perturbedSearchIndex = (int)(((float)i / searchDensity) * (max.Index - min.Index)) + min.Index;
 
                 // Points that round to the same sample are skipped, so the domain may hold fewer
                 // than searchDensity entries.
@@ -722,8 +721,6 @@ namespace SolvoTra.Core.Secure
         public static bool FindEnergyMinimum(PartialDocument partialDocument, float[] waveData,
             int hintIndex, Grain lastFoundGrain, out Grain foundGrain)
         {
-            foundGrain = null;
-
             foundGrain = new Grain(partialDocument.WaveData.SampleRate);
 
             // Run FFT ad a predicted guess index -- if we have narrower guards
