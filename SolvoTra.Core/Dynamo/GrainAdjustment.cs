@@ -11,9 +11,7 @@ namespace SolvoTra.Dynamo
     {
         public static List<AdjustedGrain> InitializeAllGrains(Ramp ramp)
         {
-            var adjustedGrains = SolvoTra.Process.GrainAdjustment.InitializeAllGrains(ramp);
-
-            return adjustedGrains;
+            return SolvoTra.Process.GrainAdjustment.InitializeAllGrains(ramp);
         }
     }
 }
