@@ -23,7 +23,7 @@ namespace SolvoTra.Managed
         
         protected virtual void Dispose(bool disposing)
         {
-            if(disposing != false)
+            if(disposing)
             {
                     Marshal.FreeHGlobal(this.controller);
                     // A repeated Dispose then frees IntPtr.Zero, which FreeHGlobal ignores.
