@@ -449,7 +449,7 @@ namespace SolvoTra
 
             var changed = new ChangeContract {Contrast = contrast};
 
-            DelayedReactionManager.OnRegisterNotifcationCallback(
+            DelayedReactionManager.OnRegisterNotificationCallback(
                 this, new DelayMessage(200, changed), true);
         }
 

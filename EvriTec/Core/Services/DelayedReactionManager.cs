@@ -23,7 +23,7 @@ namespace EvriTec.Core.Services
         public INotificationManager NotificationManager { get; set; }
 
         [InjectionMethod]
-        public void SetupNotificatoin()
+        public void SetupTimer()
         {
             Timer = new Timer();
             Timer.Tick += new EventHandler(Timer_Tick);
@@ -53,7 +53,7 @@ namespace EvriTec.Core.Services
 
         List<Tuple<object, DelayMessage>> Messages = new List<Tuple<object,DelayMessage>>();
 
-        public void OnRegisterNotifcationCallback(object sender, DelayMessage message, bool replace = false)
+        public void OnRegisterNotificationCallback(object sender, DelayMessage message, bool replace = false)
         {
             if (replace)
             {

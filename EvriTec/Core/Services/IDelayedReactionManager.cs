@@ -2,6 +2,6 @@ namespace EvriTec.Core.Services
 {
     public interface IDelayedReactionManager
     {
-        void OnRegisterNotifcationCallback(object sender, DelayMessage message, bool replace=false);
+        void OnRegisterNotificationCallback(object sender, DelayMessage message, bool replace=false);
     }
 }

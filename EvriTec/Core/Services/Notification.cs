@@ -12,7 +12,7 @@ namespace EvriTec.Core.Services
 
     public interface INotificationManager
     {
-        void Notify<TMessage>(Object sender, TMessage message, bool sychronously = false);
+        void Notify<TMessage>(Object sender, TMessage message, bool synchronously = false);
         void RegisterInterest<TInterface, TMessage>(NotifyHandler<TInterface, TMessage> notifyHandler);
         void RemoveInterest<TInterface, TMessage>(NotifyHandler<TInterface, TMessage> notifyHandler);
         void RemoveInterest(object observer);
@@ -104,7 +104,7 @@ namespace EvriTec.Core.Services
             public object message;
         };
 
-        public void Notify<TMessage>(Object sender, TMessage message, bool sychronously = false)
+        public void Notify<TMessage>(Object sender, TMessage message, bool synchronously = false)
         {
 
             foreach (Topic topic in Topics.ToArray())
@@ -121,7 +121,7 @@ namespace EvriTec.Core.Services
                                 ths_state.callback.EventListener.DynamicInvoke(new[] { ths_state.sender, ths_state.message });
                             };
 
-                        if (sychronously)
+                        if (synchronously)
                         {
                             callback.Context.Send(d, state);
                         }
