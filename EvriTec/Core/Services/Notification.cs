@@ -56,14 +56,14 @@ namespace EvriTec.Core.Services
                 }
             }
 
-            var new_handler = new Topic();
+            var newTopic = new Topic();
 
-            new_handler.InterfaceType = typeof(TInterface);
-            new_handler.MessageType = typeof(TMessage);
+            newTopic.InterfaceType = typeof(TInterface);
+            newTopic.MessageType = typeof(TMessage);
 
-            new_handler.Callbacks.Add(new Callback { Context = SynchronizationContext.Current ?? new SynchronizationContext(), EventListener = notifyHandler });
+            newTopic.Callbacks.Add(new Callback { Context = SynchronizationContext.Current ?? new SynchronizationContext(), EventListener = notifyHandler });
 
-            Topics.Add(new_handler);
+            Topics.Add(newTopic);
         }
 
         public void RemoveInterest<TInterface,TMessage>(NotifyHandler<TInterface, TMessage> notifyHandler)
@@ -116,9 +116,9 @@ namespace EvriTec.Core.Services
                         CallbackState state = new CallbackState { callback = callback, message = message, sender = sender };
                         SendOrPostCallback d = (s) =>
                             {
-                                var ths_state = (CallbackState)s;
+                                var callbackState = (CallbackState)s;
                                 
-                                ths_state.callback.EventListener.DynamicInvoke(new[] { ths_state.sender, ths_state.message });
+                                callbackState.callback.EventListener.DynamicInvoke(new[] { callbackState.sender, callbackState.message });
                             };
 
                         if (synchronously)
