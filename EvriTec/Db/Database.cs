@@ -12,7 +12,7 @@ namespace EvriTec.Db
         public Domain Domain { get; set; }
         TEntities Db;
 
-        protected abstract TEntities CreateDB(string locale);
+        protected abstract TEntities CreateDB(string connectionString);
 
         private void StartDb(Core.Services.Domain domain)
         {
