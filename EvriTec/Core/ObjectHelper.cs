@@ -18,7 +18,7 @@ namespace EvriTec.Core
             }
             return dict;
         }
-        public static void Merge<TClassA, TClassB>(this Dictionary<TClassA, TClassB> dict, Dictionary<TClassA, TClassB> dictB)
+        public static void Merge<TKey, TValue>(this Dictionary<TKey, TValue> dict, Dictionary<TKey, TValue> dictB)
         {
             foreach (var kvp in dictB)
             {
