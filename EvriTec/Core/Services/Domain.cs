@@ -19,7 +19,6 @@ namespace EvriTec.Core.Services
                 DomainType = DomainType.Local;
             else
                 DomainType = DomainType.Prod;
-            return;
         }
 
         public DomainType DomainType { get; set; }
