@@ -53,21 +53,21 @@ namespace REVManagedWWise
 				return 1;
 			}
 
-			RegistryKey reg = software.OpenSubKey("SolvoTra");
-			if (reg == null)
+			RegistryKey solvoTraKey = software.OpenSubKey("SolvoTra");
+			if (solvoTraKey == null)
 			{
 				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
 				return 1;
 			}
 
-			RegistryKey reg2 = reg.OpenSubKey("REV");
-			if (reg2 == null)
+			RegistryKey revKey = solvoTraKey.OpenSubKey("REV");
+			if (revKey == null)
 			{
 				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
 				return 1;
 			}
 
-			InstallFolder = (string)reg2.GetValue("Location");
+			InstallFolder = (string)revKey.GetValue("Location");
 			if (InstallFolder == null)
 			{
 				error = "Failed to find a Location key in the registry.\n" + errorMessage;
