@@ -96,7 +96,7 @@ namespace REVManagedWWise
 
 		public int Initialize()
 		{
-			var unity = new EvriTec.Core.Unity();
+			new EvriTec.Core.Unity();
 			string appData = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
 			string folder = appData + "\\SolvoTra\\REV";
@@ -149,8 +149,7 @@ namespace REVManagedWWise
 				return null;
 			}
 
-			Assembly assembly = Assembly.LoadFile(assemblyPath);
-			return assembly;
+			return Assembly.LoadFile(assemblyPath);
 		}
 	} 
 }
