@@ -28,7 +28,7 @@ namespace REVManagedWWise
 			AppDomain.CurrentDomain.AssemblyResolve +=
 				new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
-			return 0;
+			return (int)ReturnCodes.Success;
 		}
 
 		/// <summary> Check the registry to get find the installation folder. </summary>
@@ -50,35 +50,35 @@ namespace REVManagedWWise
 			if (software == null || !software.GetSubKeyNames().ToList().Contains("SolvoTra"))
 			{
 				error = "Failed to find SolvoTra Registry.\n" + errorMessage;
-				return 1;
+				return (int)ReturnCodes.FailedToFindRegistry;
 			}
 
 			RegistryKey solvoTraKey = software.OpenSubKey("SolvoTra");
 			if (solvoTraKey == null)
 			{
 				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
-				return 1;
+				return (int)ReturnCodes.FailedToFindRegistry;
 			}
 
 			RegistryKey revKey = solvoTraKey.OpenSubKey("REV");
 			if (revKey == null)
 			{
 				error = "Failed to find SolvoTra regitry.\n" + errorMessage;
-				return 1;
+				return (int)ReturnCodes.FailedToFindRegistry;
 			}
 
 			InstallFolder = (string)revKey.GetValue("Location");
 			if (InstallFolder == null)
 			{
 				error = "Failed to find a Location key in the registry.\n" + errorMessage;
-				return 1;
+				return (int)ReturnCodes.FailedToFindRegistry;
 			}
 
 			if (!Directory.Exists(InstallFolder))
 			{
 				error = "Error finding install at location "+ InstallFolder +
 					" that was defined in the registry.\n" + errorMessage;
-				return 2;
+				return (int)ReturnCodes.FailedToFindLocation;
 			}
 
 			var files = Directory.GetFiles(InstallFolder).ToList();
@@ -88,10 +88,10 @@ namespace REVManagedWWise
 				error = "REV.Runtime does not appear to be installed on your PC in " +
 					"directory: " + InstallFolder + " that was defined " +
 					"in the registry.\n" + errorMessage;
-				return 2;
+				return (int)ReturnCodes.FailedToFindLocation;
 			}
 
-			return 0; // 0 means completely successful
+			return (int)ReturnCodes.Success;
 		}
 
 		public int Initialize()
@@ -108,7 +108,7 @@ namespace REVManagedWWise
 			Assembly.LoadFile(InstallFolder + "\\REV.Wrappers.dll");
 
 			SolvoTra.Managed.FFT.Init();
-			return 0; // 0 means completely successful
+			return (int)ReturnCodes.Success;
 		}
 
 
