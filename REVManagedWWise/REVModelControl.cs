@@ -26,7 +26,7 @@ namespace REVManagedWWise
             }
         }
 
-        #region IREVModelControl Members
+        #region IWWiseModelControl Members
 
         public void Present(Model model)
         {
