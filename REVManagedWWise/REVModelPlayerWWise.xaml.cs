@@ -91,8 +91,8 @@ namespace REVManagedWWise
             if (control is DevExpress.XtraEditors.TrackBarControl)
                 yield return control;
             foreach (System.Windows.Forms.Control child in control.Controls)
-                foreach (System.Windows.Forms.Control grandChild in GetTrackbarControls(child))
-                    yield return grandChild;
+                foreach (System.Windows.Forms.Control trackbar in GetTrackbarControls(child))
+                    yield return trackbar;
         }
 
         /// <summary>
