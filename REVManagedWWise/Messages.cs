@@ -21,7 +21,7 @@ namespace REVManagedWWise.Messages
     /// <summary>
     /// Driving switched on or off.
     /// </summary>
-    public class DrivingStatuschanged
+    public class DrivingStatusChanged
     {
         public bool Enabled { get; set; }
     }

@@ -44,7 +44,7 @@ namespace REVManagedWWise
             Rpm.ValueChanged += OnScrubberChanged;
             Load.ValueChanged += OnScrubberChanged;
             Driving.CheckedChanged += (sender, e) =>
-                NotificationManager.Notify(this, new DrivingStatuschanged { Enabled = Driving.Checked }, true);
+                NotificationManager.Notify(this, new DrivingStatusChanged { Enabled = Driving.Checked }, true);
         }
 
         private void OnPedalChanged(object sender, EventArgs e)

@@ -95,7 +95,7 @@ namespace SolvoTra.WWise
             Module1.SetRpmLoad( newRPM, newLoad );
         }
 
-        public void OnDrivingStatusChanged( object sender, REVManagedWWise.Messages.DrivingStatuschanged data )
+        public void OnDrivingStatusChanged( object sender, REVManagedWWise.Messages.DrivingStatusChanged data )
         {
             // Only a disable changes the mode; enabling leaves the current playback method as it
             // is.
@@ -121,7 +121,7 @@ namespace SolvoTra.WWise
 
                 notificationManager.RegisterInterest<object, REVManagedWWise.Messages.AcceleratorChanged>( new NotifyHandler<object, REVManagedWWise.Messages.AcceleratorChanged>( this.OnAcceleratorChanged ) );
                 notificationManager.RegisterInterest<object, REVManagedWWise.Messages.ScrubberChanged>( new NotifyHandler<object, REVManagedWWise.Messages.ScrubberChanged>( this.OnScrubberChanged ) );
-                notificationManager.RegisterInterest<object, REVManagedWWise.Messages.DrivingStatuschanged>( new NotifyHandler<object, REVManagedWWise.Messages.DrivingStatuschanged>( this.OnDrivingStatusChanged ) );
+                notificationManager.RegisterInterest<object, REVManagedWWise.Messages.DrivingStatusChanged>( new NotifyHandler<object, REVManagedWWise.Messages.DrivingStatusChanged>( this.OnDrivingStatusChanged ) );
 
                 notificationManager.RegisterInterest<object, REVManagedWWise.Messages.MouseDownStart>( new NotifyHandler<object, REVManagedWWise.Messages.MouseDownStart>( this.OnMouseDownStart ) );
                 notificationManager.RegisterInterest<object, REVManagedWWise.Messages.MouseDownFinish>( new NotifyHandler<object, REVManagedWWise.Messages.MouseDownFinish>( this.OnMouseDownFinish ) );
