@@ -6,7 +6,7 @@ namespace REVManagedWWise.Messages
     public class AcceleratorChanged
     {
         public float Throttle { get; set; }
-        public float Break { get; set; }
+        public float Brake { get; set; }
     }
 
     /// <summary>

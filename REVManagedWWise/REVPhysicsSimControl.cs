@@ -49,7 +49,7 @@ namespace REVManagedWWise
 
         private void OnPedalChanged(object sender, EventArgs e)
         {
-            NotificationManager.Notify(this, new AcceleratorChanged { Throttle = Throttle.Value / 100f, Break = Brake.Value / 100f }, true);
+            NotificationManager.Notify(this, new AcceleratorChanged { Throttle = Throttle.Value / 100f, Brake = Brake.Value / 100f }, true);
         }
 
         private void OnScrubberChanged(object sender, EventArgs e)

@@ -74,7 +74,7 @@ namespace SolvoTra.WWise
         public void OnAcceleratorChanged( object sender, REVManagedWWise.Messages.AcceleratorChanged data )
         {
             float newAccel = data.Throttle;
-            float newDecel = data.Break;
+            float newDecel = data.Brake;
 
             // Throttle input switches the plug-in to accel/decel playback before the new values
             // are applied.
