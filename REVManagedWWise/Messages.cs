@@ -6,7 +6,7 @@ namespace REVManagedWWise.Messages
     public class AcceleratorChanged
     {
         public float Throttle { get; set; }
-        public float Break { get; set; }
+        public float Brake { get; set; }
     }
 
     /// <summary>
@@ -21,7 +21,7 @@ namespace REVManagedWWise.Messages
     /// <summary>
     /// Driving switched on or off.
     /// </summary>
-    public class DrivingStatuschanged
+    public class DrivingStatusChanged
     {
         public bool Enabled { get; set; }
     }

@@ -44,12 +44,12 @@ namespace REVManagedWWise
             Rpm.ValueChanged += OnScrubberChanged;
             Load.ValueChanged += OnScrubberChanged;
             Driving.CheckedChanged += (sender, e) =>
-                NotificationManager.Notify(this, new DrivingStatuschanged { Enabled = Driving.Checked }, true);
+                NotificationManager.Notify(this, new DrivingStatusChanged { Enabled = Driving.Checked }, true);
         }
 
         private void OnPedalChanged(object sender, EventArgs e)
         {
-            NotificationManager.Notify(this, new AcceleratorChanged { Throttle = Throttle.Value / 100f, Break = Brake.Value / 100f }, true);
+            NotificationManager.Notify(this, new AcceleratorChanged { Throttle = Throttle.Value / 100f, Brake = Brake.Value / 100f }, true);
         }
 
         private void OnScrubberChanged(object sender, EventArgs e)
