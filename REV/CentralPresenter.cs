@@ -89,7 +89,7 @@ namespace SolvoTra
 
         public IGranularSynth Synth { get; private set; }
 
-        public PatrialDocumentSamplePlayer SamplePlayer { get; private set; }
+        public PartialDocumentSamplePlayer SamplePlayer { get; private set; }
 
         public void Present()
         {
@@ -891,7 +891,7 @@ namespace SolvoTra
                 return;
             }
 
-            SamplePlayer = UnityContainer.Resolve<PatrialDocumentSamplePlayer>();
+            SamplePlayer = UnityContainer.Resolve<PartialDocumentSamplePlayer>();
             SamplePlayer.Init(PartialDocument);
             SamplePlayer.Play(AbsoluteTime);
         }

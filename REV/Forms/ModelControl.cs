@@ -84,7 +84,7 @@ namespace SolvoTra.Forms
         /// Plays a pop when it is double-clicked.
         /// </summary>
         [Dependency]
-        public PatrialDocumentSamplePlayer SamplePlayer { get; set; }
+        public PartialDocumentSamplePlayer SamplePlayer { get; set; }
 
         [Dependency]
         public Settings Settings { get; set; }

@@ -31,7 +31,7 @@ namespace SolvoTra.Presenter
         /// <summary>
         /// Plays the idle loop while it is switched on; null otherwise.
         /// </summary>
-        PatrialDocumentSamplePlayer IdlePlayer;
+        PartialDocumentSamplePlayer IdlePlayer;
 
         /// <summary>
         /// The last trim sensitivity chosen; it also parts the pops of a concatenated file.
@@ -148,7 +148,7 @@ namespace SolvoTra.Presenter
                 return false;
             }
 
-            IdlePlayer = UnityContainer.Resolve<PatrialDocumentSamplePlayer>();
+            IdlePlayer = UnityContainer.Resolve<PartialDocumentSamplePlayer>();
             IdlePlayer.Init(new PartialDocument { WaveData = Model.IdleLoop });
             IdlePlayer.Play(0);
             return true;

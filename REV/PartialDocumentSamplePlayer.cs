@@ -12,7 +12,7 @@ namespace SolvoTra
     /// runs); with Settings.PlayBetweenMarker only the part between the markers plays. The device
     /// is the DirectXDriver stand-in, so the samples are prepared and nothing is heard.
     /// </summary>
-    public class PatrialDocumentSamplePlayer : IDisposable
+    public class PartialDocumentSamplePlayer : IDisposable
     {
         [Dependency]
         public DirectXDriver Driver { get; set; }
