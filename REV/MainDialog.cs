@@ -27,8 +27,8 @@ namespace SolvoTra
             InitializeComponent();
             // Both harmonic sliders share the range 1..14. This is set after InitializeComponent
             // so it overrides the designer values.
-            trackBarControlMinPartial.Properties.Maximum = 14;
-            trackBarControlMaxPartial.Properties.Maximum = 14;
+            trackBarControlMinPartial.Properties.Maximum = Constants.KMaxHarmonicToTrack;
+            trackBarControlMaxPartial.Properties.Maximum = Constants.KMaxHarmonicToTrack;
             trackBarControlMinPartial.Properties.Minimum = 1;
             trackBarControlMaxPartial.Properties.Minimum = 1;
         }
