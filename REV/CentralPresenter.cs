@@ -149,7 +149,7 @@ namespace SolvoTra
             {
                 freq /= 2;
             }
-            HarmonicSlice newSlice = HarmonicAnalysis.Analyse(PartialDocument, PartialDocument.Harmonics.Time, freq * 8, 8);
+            HarmonicSlice newSlice = HarmonicAnalysis.Analyse(PartialDocument, PartialDocument.Harmonics.Time, freq * Constants.KDefaultTrackingHarmonic, Constants.KDefaultTrackingHarmonic);
             PartialDocument.Harmonics = newSlice;
             PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
             PartialDisplay.DisplayPretrackingPopup();
