@@ -375,7 +375,7 @@ namespace SolvoTra
                     }
 
                     var index = PartialDocument.Ramp.Grains.IndexOf(grain);
-                    time = (float)grain.StartTime;
+                    time = grain.StartTime;
                     var fraction = (grain.SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency) / (PartialDocument.Ramp.Grains.Last().SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency);
                     Percentage = fraction;
                     AbsoluteTime = time;
@@ -433,7 +433,7 @@ namespace SolvoTra
 
                 var index = PartialDocument.Ramp.Grains.IndexOf(grain);
 
-                var newTime = (float)grain.StartIndex / (float)PartialDocument.WaveData.SampleRate;
+                var newTime = (float)grain.StartIndex / PartialDocument.WaveData.SampleRate;
 
                 var fraction = (grain.SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency) / (PartialDocument.Ramp.Grains.Last().SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency);
                 Percentage = fraction;
@@ -808,7 +808,7 @@ namespace SolvoTra
                     var serializer = new GranularBinarySerialization();
                     var createProperties = CreateProperties.Default();
                     createProperties.WindowSize = PartialDocument.WindowSize;
-                    var stream = serializer.Serialize(PartialDocument.Ramp, createProperties, (GranularModelControlData)null);
+                    var stream = serializer.Serialize(PartialDocument.Ramp, createProperties, null);
                     localSynth.Serializer = serializer;
                     e.Result = stream;
                 };

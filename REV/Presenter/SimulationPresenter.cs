@@ -106,7 +106,7 @@ namespace SolvoTra.Presenter
             if (model == null)
             {
                 Model = null;
-                Control.Present((Model) null);
+                Control.Present(null);
                 return;
             }
 
