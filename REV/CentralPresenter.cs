@@ -984,9 +984,6 @@ namespace SolvoTra
                     wavFile.WriteWaveFile(grainFileName);
                     i++;
                 }
-
-                var serializer = new GranularBinarySerialization();
-
             }
         }
 
