@@ -341,7 +341,7 @@ namespace SolvoTra
             {
                 var sampleTimeInSeconds = time;
 
-                var startIndex = PartialDocument.WaveData.SampleRate;
+                var sampleRate = PartialDocument.WaveData.SampleRate;
 
                 var grains = Synth.Serializer.AdjustedGrains;                
 
