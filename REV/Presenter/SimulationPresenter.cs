@@ -427,9 +427,9 @@ namespace SolvoTra.Presenter
         /// <summary>
         /// Only existing preset names can be overwritten; new presets are not created here.
         /// </summary>
-        public void OverwritePreset(string toString)
+        public void OverwritePreset(string presetName)
         {
-            if (!VehicleControlDataList.ContainsKey(toString))
+            if (!VehicleControlDataList.ContainsKey(presetName))
             {
                 Logger.Debug("Can't save custom settings. They already save with the model.");
                 Logger.Debug("To create new presets, edit <User>\\AppData\\Local\\SolvoTra\\REV\\EngineControlData.xml");
@@ -441,8 +441,8 @@ namespace SolvoTra.Presenter
 
             // The model's objects are stored without cloning, so later edits to the model also
             // change the preset until it is reloaded.
-            VehicleControlDataList[toString].EngineSimulationControlData = Model.EngineSimulationControlData;
-            VehicleControlDataList[toString].VehiclePhysicsControlData = Model.VehiclePhysicsControlData;
+            VehicleControlDataList[presetName].EngineSimulationControlData = Model.EngineSimulationControlData;
+            VehicleControlDataList[presetName].VehiclePhysicsControlData = Model.VehiclePhysicsControlData;
             SaveEngineControlData();
         }
 
@@ -469,15 +469,15 @@ namespace SolvoTra.Presenter
         }
         #endregion
 
-        public void OnUsePresetEngineControlData(string s)
+        public void OnUsePresetEngineControlData(string presetName)
         {
-            if (!VehicleControlDataList.ContainsKey(s))
+            if (!VehicleControlDataList.ContainsKey(presetName))
                 return;
 
             if (Model == null)
                 return;
 
-            var controlData = VehicleControlDataList[s];
+            var controlData = VehicleControlDataList[presetName];
             if (controlData != null)
             {
                 // The preset data is cloned so that editing the model leaves the stored preset
