@@ -374,10 +374,10 @@ namespace SolvoTra.Presenter
             {
                 try
                 {
-                    var model = new AccelDecelModelSerialization();
+                    var serializer = new AccelDecelModelSerialization();
                     var createParams = CreateProperties.Default();
                     createParams.WindowSize = Model.WindowSize;
-                    var bytes = model.Serialize(Model, createParams);
+                    var bytes = serializer.Serialize(Model, createParams);
                     var header = new AccelDecelModelFileHeader(bytes);
                     e.Result = header;
                 }
