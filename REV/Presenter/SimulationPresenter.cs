@@ -264,15 +264,15 @@ namespace SolvoTra.Presenter
                 admXmlDoc.XmlResolver = null;
                 admXmlDoc.LoadXml(xmlString);
 
-                for (XmlNode engSimGearList = admXmlDoc.DocumentElement.FirstChild; engSimGearList != null;
-                    engSimGearList = engSimGearList.NextSibling)
+                for (XmlNode controlDataNode = admXmlDoc.DocumentElement.FirstChild; controlDataNode != null;
+                    controlDataNode = controlDataNode.NextSibling)
                 {
                     // Each ControlData element needs a Name attribute and three children in save
                     // order; a missing one throws and stops loading the remaining presets.
-                    var name = engSimGearList.Attributes["Name"].InnerText;
+                    var name = controlDataNode.Attributes["Name"].InnerText;
                     VehicleControlDataList[name] = new VehicleControlData();
 
-                    var engSimNode = engSimGearList.ChildNodes[0];
+                    var engSimNode = controlDataNode.ChildNodes[0];
                     var engSimOuterXml = engSimNode.OuterXml;
                     var egSimSerializer = new XmlSerializer(typeof(EngineSimulationControlData));
                     var egSimStringReader = new StringReader(engSimOuterXml);
@@ -280,7 +280,7 @@ namespace SolvoTra.Presenter
                     VehicleControlDataList[name].EngineSimulationControlData = egSim;
 
 
-                    var vPhysicsNode = engSimGearList.ChildNodes[1];
+                    var vPhysicsNode = controlDataNode.ChildNodes[1];
                     var vPhysicsOuterXml = vPhysicsNode.OuterXml;
                     var vPhysicsSerializer = new XmlSerializer(typeof(VehiclePhysicsControlData));
                     var vPhysicsStringReader = new StringReader(vPhysicsOuterXml);
@@ -288,7 +288,7 @@ namespace SolvoTra.Presenter
                         vPhysicsSerializer.Deserialize(vPhysicsStringReader) as VehiclePhysicsControlData;
                     VehicleControlDataList[name].VehiclePhysicsControlData = vPhysics;
 
-                    var vPhysicsGearListNode = engSimGearList.ChildNodes[2];
+                    var vPhysicsGearListNode = controlDataNode.ChildNodes[2];
                     var vPhysicsGearListOuterXml = vPhysicsGearListNode.OuterXml;
                     var vPhysicsGearSerializer = new XmlSerializer(typeof(float[]));
                     var vPhysicsGearStringReader = new StringReader(vPhysicsGearListOuterXml);
