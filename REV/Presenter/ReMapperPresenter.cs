@@ -44,15 +44,15 @@ namespace SolvoTra.Presenter
             // caller.
             try
             {
-                ReMapperControl sampleControl = UnityContainer.Resolve<ReMapperControl>();
-                if (sampleControl.ShowDialog() == DialogResult.OK)
+                ReMapperControl reMapperControl = UnityContainer.Resolve<ReMapperControl>();
+                if (reMapperControl.ShowDialog() == DialogResult.OK)
                 {
                     var masterSlavePitchRemapper = UnityContainer.Resolve<MasterSlavePitchRemapper>();
                     // A backslash is appended so the folder setting can be used as a path prefix.
-                    masterSlavePitchRemapper.ExportRemappedFiles(sampleControl.MasterRamp,
-                            sampleControl.SlaveRamps.ToArray(), Settings.LastFolderPitchRemapper + "\\", Settings.ClipEdgesWithRemapper);
+                    masterSlavePitchRemapper.ExportRemappedFiles(reMapperControl.MasterRamp,
+                            reMapperControl.SlaveRamps.ToArray(), Settings.LastFolderPitchRemapper + "\\", Settings.ClipEdgesWithRemapper);
                 }
-                sampleControl.Dispose();
+                reMapperControl.Dispose();
             }
             catch (Exception ex)
             {
