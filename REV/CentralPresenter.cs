@@ -89,7 +89,7 @@ namespace SolvoTra
 
         public IGranularSynth Synth { get; private set; }
 
-        public PatrialDocumentSamplePlayer SamplePlayer { get; private set; }
+        public PartialDocumentSamplePlayer SamplePlayer { get; private set; }
 
         public void Present()
         {
@@ -149,7 +149,7 @@ namespace SolvoTra
             {
                 freq /= 2;
             }
-            HarmonicSlice newSlice = HarmonicAnalysis.Analyse(PartialDocument, PartialDocument.Harmonics.Time, freq * 8, 8);
+            HarmonicSlice newSlice = HarmonicAnalysis.Analyse(PartialDocument, PartialDocument.Harmonics.Time, freq * Constants.KDefaultTrackingHarmonic, Constants.KDefaultTrackingHarmonic);
             PartialDocument.Harmonics = newSlice;
             PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
             PartialDisplay.DisplayPretrackingPopup();
@@ -341,7 +341,7 @@ namespace SolvoTra
             {
                 var sampleTimeInSeconds = time;
 
-                var startIndex = PartialDocument.WaveData.SampleRate;
+                var sampleRate = PartialDocument.WaveData.SampleRate;
 
                 var grains = Synth.Serializer.AdjustedGrains;                
 
@@ -375,7 +375,7 @@ namespace SolvoTra
                     }
 
                     var index = PartialDocument.Ramp.Grains.IndexOf(grain);
-                    time = (float)grain.StartTime;
+                    time = grain.StartTime;
                     var fraction = (grain.SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency) / (PartialDocument.Ramp.Grains.Last().SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency);
                     Percentage = fraction;
                     AbsoluteTime = time;
@@ -433,7 +433,7 @@ namespace SolvoTra
 
                 var index = PartialDocument.Ramp.Grains.IndexOf(grain);
 
-                var newTime = (float)grain.StartIndex / (float)PartialDocument.WaveData.SampleRate;
+                var newTime = (float)grain.StartIndex / PartialDocument.WaveData.SampleRate;
 
                 var fraction = (grain.SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency) / (PartialDocument.Ramp.Grains.Last().SizeFrequency - PartialDocument.Ramp.Grains.First().SizeFrequency);
                 Percentage = fraction;
@@ -808,7 +808,7 @@ namespace SolvoTra
                     var serializer = new GranularBinarySerialization();
                     var createProperties = CreateProperties.Default();
                     createProperties.WindowSize = PartialDocument.WindowSize;
-                    var stream = serializer.Serialize(PartialDocument.Ramp, createProperties, (GranularModelControlData)null);
+                    var stream = serializer.Serialize(PartialDocument.Ramp, createProperties, null);
                     localSynth.Serializer = serializer;
                     e.Result = stream;
                 };
@@ -891,7 +891,7 @@ namespace SolvoTra
                 return;
             }
 
-            SamplePlayer = UnityContainer.Resolve<PatrialDocumentSamplePlayer>();
+            SamplePlayer = UnityContainer.Resolve<PartialDocumentSamplePlayer>();
             SamplePlayer.Init(PartialDocument);
             SamplePlayer.Play(AbsoluteTime);
         }
@@ -984,9 +984,6 @@ namespace SolvoTra
                     wavFile.WriteWaveFile(grainFileName);
                     i++;
                 }
-
-                var serializer = new GranularBinarySerialization();
-
             }
         }
 

@@ -106,7 +106,7 @@ namespace SolvoTra.Presenter
             if (model == null)
             {
                 Model = null;
-                Control.Present((Model) null);
+                Control.Present(null);
                 return;
             }
 
@@ -264,15 +264,15 @@ namespace SolvoTra.Presenter
                 admXmlDoc.XmlResolver = null;
                 admXmlDoc.LoadXml(xmlString);
 
-                for (XmlNode engSimGearList = admXmlDoc.DocumentElement.FirstChild; engSimGearList != null;
-                    engSimGearList = engSimGearList.NextSibling)
+                for (XmlNode controlDataNode = admXmlDoc.DocumentElement.FirstChild; controlDataNode != null;
+                    controlDataNode = controlDataNode.NextSibling)
                 {
                     // Each ControlData element needs a Name attribute and three children in save
                     // order; a missing one throws and stops loading the remaining presets.
-                    var name = engSimGearList.Attributes["Name"].InnerText;
+                    var name = controlDataNode.Attributes["Name"].InnerText;
                     VehicleControlDataList[name] = new VehicleControlData();
 
-                    var engSimNode = engSimGearList.ChildNodes[0];
+                    var engSimNode = controlDataNode.ChildNodes[0];
                     var engSimOuterXml = engSimNode.OuterXml;
                     var egSimSerializer = new XmlSerializer(typeof(EngineSimulationControlData));
                     var egSimStringReader = new StringReader(engSimOuterXml);
@@ -280,7 +280,7 @@ namespace SolvoTra.Presenter
                     VehicleControlDataList[name].EngineSimulationControlData = egSim;
 
 
-                    var vPhysicsNode = engSimGearList.ChildNodes[1];
+                    var vPhysicsNode = controlDataNode.ChildNodes[1];
                     var vPhysicsOuterXml = vPhysicsNode.OuterXml;
                     var vPhysicsSerializer = new XmlSerializer(typeof(VehiclePhysicsControlData));
                     var vPhysicsStringReader = new StringReader(vPhysicsOuterXml);
@@ -288,7 +288,7 @@ namespace SolvoTra.Presenter
                         vPhysicsSerializer.Deserialize(vPhysicsStringReader) as VehiclePhysicsControlData;
                     VehicleControlDataList[name].VehiclePhysicsControlData = vPhysics;
 
-                    var vPhysicsGearListNode = engSimGearList.ChildNodes[2];
+                    var vPhysicsGearListNode = controlDataNode.ChildNodes[2];
                     var vPhysicsGearListOuterXml = vPhysicsGearListNode.OuterXml;
                     var vPhysicsGearSerializer = new XmlSerializer(typeof(float[]));
                     var vPhysicsGearStringReader = new StringReader(vPhysicsGearListOuterXml);
@@ -374,10 +374,10 @@ namespace SolvoTra.Presenter
             {
                 try
                 {
-                    var model = new AccelDecelModelSerialization();
+                    var serializer = new AccelDecelModelSerialization();
                     var createParams = CreateProperties.Default();
                     createParams.WindowSize = Model.WindowSize;
-                    var bytes = model.Serialize(Model, createParams);
+                    var bytes = serializer.Serialize(Model, createParams);
                     var header = new AccelDecelModelFileHeader(bytes);
                     e.Result = header;
                 }
@@ -427,9 +427,9 @@ namespace SolvoTra.Presenter
         /// <summary>
         /// Only existing preset names can be overwritten; new presets are not created here.
         /// </summary>
-        public void OverwritePreset(string toString)
+        public void OverwritePreset(string presetName)
         {
-            if (!VehicleControlDataList.ContainsKey(toString))
+            if (!VehicleControlDataList.ContainsKey(presetName))
             {
                 Logger.Debug("Can't save custom settings. They already save with the model.");
                 Logger.Debug("To create new presets, edit <User>\\AppData\\Local\\SolvoTra\\REV\\EngineControlData.xml");
@@ -441,8 +441,8 @@ namespace SolvoTra.Presenter
 
             // The model's objects are stored without cloning, so later edits to the model also
             // change the preset until it is reloaded.
-            VehicleControlDataList[toString].EngineSimulationControlData = Model.EngineSimulationControlData;
-            VehicleControlDataList[toString].VehiclePhysicsControlData = Model.VehiclePhysicsControlData;
+            VehicleControlDataList[presetName].EngineSimulationControlData = Model.EngineSimulationControlData;
+            VehicleControlDataList[presetName].VehiclePhysicsControlData = Model.VehiclePhysicsControlData;
             SaveEngineControlData();
         }
 
@@ -469,15 +469,15 @@ namespace SolvoTra.Presenter
         }
         #endregion
 
-        public void OnUsePresetEngineControlData(string s)
+        public void OnUsePresetEngineControlData(string presetName)
         {
-            if (!VehicleControlDataList.ContainsKey(s))
+            if (!VehicleControlDataList.ContainsKey(presetName))
                 return;
 
             if (Model == null)
                 return;
 
-            var controlData = VehicleControlDataList[s];
+            var controlData = VehicleControlDataList[presetName];
             if (controlData != null)
             {
                 // The preset data is cloned so that editing the model leaves the stored preset
