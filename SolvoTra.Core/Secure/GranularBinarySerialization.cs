@@ -92,8 +92,8 @@ namespace SolvoTra.Core.Secure
 
 			// The sample file's own references are moved here ahead of the grain-table references,
 			// then cleared so they are not also serialized as part of the nested sample file.
-			packet.Referances.AddRange(sampleFilePacket.Referances);
-			sampleFilePacket.Referances.Clear();
+			packet.References.AddRange(sampleFilePacket.References);
+			sampleFilePacket.References.Clear();
 
 			var grainIndex = 0;
 			var waveIndex = 0;
@@ -132,7 +132,7 @@ namespace SolvoTra.Core.Secure
 			var pGrains = memory.ToArray();
 
 			packet.MetaData = GrainFileHeader;
-			packet.Referances.Add(new Referance()
+			packet.References.Add(new Reference()
 			{
 				MetaDataPriority = BinaryDataPriority.MetaData,
 				Handler = (uint position) =>
@@ -142,7 +142,7 @@ namespace SolvoTra.Core.Secure
 				}
 			});
 
-			packet.Referances.Add(new Referance()
+			packet.References.Add(new Reference()
 			{
 				MetaDataPriority = BinaryDataPriority.Boundary,
 				Handler = (uint position) =>
@@ -152,7 +152,7 @@ namespace SolvoTra.Core.Secure
 				}
 			});
 
-			packet.Referances.Add(new Referance()
+			packet.References.Add(new Reference()
 			{
 				MetaDataPriority = BinaryDataPriority.MetaData,
 				Handler = (uint position) =>
@@ -164,7 +164,7 @@ namespace SolvoTra.Core.Secure
 			});
 
 			// AddRange of a list just cleared adds nothing here.
-			packet.Referances.AddRange(sampleFilePacket.Referances);
+			packet.References.AddRange(sampleFilePacket.References);
 
 			return packet;
 		}

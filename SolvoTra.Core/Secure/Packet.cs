@@ -10,6 +10,6 @@ namespace SolvoTra.Core.Secure
 	{
 		public TDataType MetaData;
 
-		public List<Referance> Referances = new List<Referance>();
+		public List<Reference> References = new List<Reference>();
 	}
 }

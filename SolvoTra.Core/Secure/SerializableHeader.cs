@@ -11,7 +11,7 @@ namespace SolvoTra.Core.Secure
 		/// <summary>
 		/// Orders references by their MetaDataPriority value.
 		/// </summary>
-		private static int GetPriority<TDataType>(Referance x)
+		private static int GetPriority<TDataType>(Reference x)
 			where TDataType : class, ISerialableWrapper
 		{
 			return (int) x.MetaDataPriority;

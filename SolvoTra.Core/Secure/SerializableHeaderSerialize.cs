@@ -19,9 +19,9 @@ namespace SolvoTra.Core.Secure
 				var header = packet.MetaData.Serialize();
 				stream.Write(header, 0, header.Length);
 
-				foreach (var referance in packet.Referances.OrderBy(GetPriority<T>).ToList())
+				foreach (var reference in packet.References.OrderBy(GetPriority<T>).ToList())
 				{
-					var data = referance.Handler((uint)stream.Position);
+					var data = reference.Handler((uint)stream.Position);
 					stream.Write(data, 0, data.Length);
 				}
 

@@ -60,15 +60,15 @@ namespace SolvoTra.Core.Secure
             var accelData = (new GranularBinarySerialization()).Format(model.AccelRamp, properties);
             // Nested references are moved up to this packet and cleared on the child, so that each
             // one is emitted once, by the outer serializer only.
-            packet.Referances.AddRange(accelData.Referances); accelData.Referances.Clear();
+            packet.References.AddRange(accelData.References); accelData.References.Clear();
             Packet<GrainFileHeader> decelData = null;
             if (model.DecelRamp != null)
             {
                 decelData = (new GranularBinarySerialization()).Format(model.DecelRamp, properties);
-                packet.Referances.AddRange(decelData.Referances); decelData.Referances.Clear();
+                packet.References.AddRange(decelData.References); decelData.References.Clear();
                 // Handlers run when the serializer reaches this data, so the offset stored in the
                 // header is the real byte position at which the child packet is written.
-                packet.Referances.Add(new Referance
+                packet.References.Add(new Reference
                                           {
                                               MetaDataPriority = BinaryDataPriority.MetaData,
                                               Handler =
@@ -83,8 +83,8 @@ namespace SolvoTra.Core.Secure
             if (model.IdleLoop != null)
             {
                 var idleData = (new SampleSerialization()).Format(model.IdleLoop, properties);
-                packet.Referances.AddRange(idleData.Referances); idleData.Referances.Clear();
-                packet.Referances.Add(new Referance
+                packet.References.AddRange(idleData.References); idleData.References.Clear();
+                packet.References.Add(new Reference
                                           {
                                               MetaDataPriority = BinaryDataPriority.MetaData,
                                               Handler =
@@ -98,7 +98,7 @@ namespace SolvoTra.Core.Secure
 
             // The Boundary entry writes no bytes; it only records the position where it is
             // reached, which becomes MetaDataSize.
-            packet.Referances.Add(new Referance
+            packet.References.Add(new Reference
                                       {
                                           MetaDataPriority = BinaryDataPriority.Boundary,
                                           Handler =
@@ -110,7 +110,7 @@ namespace SolvoTra.Core.Secure
                                       });
             // The accel reference is added after the decel, idle and boundary entries, so where it
             // lands depends on how the serializer orders references by priority.
-            packet.Referances.Add(new Referance
+            packet.References.Add(new Reference
                                       {
                                           MetaDataPriority = BinaryDataPriority.MetaData,
                                           Handler =
@@ -190,7 +190,7 @@ namespace SolvoTra.Core.Secure
             // an offset of 0, so readers see no compressed data.
             if (properties.MetaDataOnly == false)
             {
-                packet.Referances.Add(new Referance
+                packet.References.Add(new Reference
                 {
                     MetaDataPriority = BinaryDataPriority.Excluded,
                     Handler = (position) =>
@@ -202,7 +202,7 @@ namespace SolvoTra.Core.Secure
             }
             else
             {
-                packet.Referances.Add(new Referance
+                packet.References.Add(new Reference
                 {
                     MetaDataPriority = BinaryDataPriority.Excluded,
                     Handler = (position) =>

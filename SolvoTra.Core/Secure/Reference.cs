@@ -16,12 +16,12 @@ namespace SolvoTra.Core.Secure
         Excluded = 2
     }
 
-    public struct Referance
+    public struct Reference
     {
         /// <summary>
-        /// Function which will read the referance
+        /// Function which will read the reference
         /// </summary>
-        public ReferanceHandler Handler;
+        public ReferenceHandler Handler;
         /// <summary>
         /// Priority controls order of reads amount depedent reads
         /// </summary>
@@ -31,5 +31,5 @@ namespace SolvoTra.Core.Secure
     /// <summary>
     /// Given a position, returns the bytes stored there.
     /// </summary>
-    public delegate byte[] ReferanceHandler(uint position);
+    public delegate byte[] ReferenceHandler(uint position);
 }
