@@ -89,7 +89,7 @@ namespace SolvoTra.Core.Data
         private void FixupVersion(StreamingContext context)
         {
             if (SampleingRate == 0)
-                SampleingRate = 44100;
+                SampleingRate = Constants.KDefaultSamplingRate;
         }
     }
 

@@ -10,7 +10,7 @@ namespace SolvoTra.Core.Data
         public Properties()
         {
             MinimumPartialTracking = 1;
-            MaximumPartialTracking = 14;
+            MaximumPartialTracking = Constants.KMaxHarmonicToTrack;
             ZoomRectangle = new RectangleF(0.0F, 0.0F, 1.0F, 0.2F);
             GrainPhase = 0.0f;
         }

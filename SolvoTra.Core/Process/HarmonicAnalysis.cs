@@ -218,7 +218,7 @@ namespace SolvoTra.Core.Process
             {
                 // Each candidate is treated as the 14th harmonic, so harmonic i sits at i/14 of
                 // its frequency. For example, a 1400 Hz candidate gives harmonic 7 at 700 Hz.
-                float target = node.Frequency * (i / 14f);
+                float target = node.Frequency * (i / (float)Constants.KMaxHarmonicToTrack);
                 // Only nodes below hintIndex are scanned. Because the list is sorted by frequency,
                 // those are the lower-frequency nodes, which is where the subharmonic targets lie
                 // when i is below 14.
@@ -229,7 +229,7 @@ namespace SolvoTra.Core.Process
                     var diff = (float)Math.Abs(test - 1d);
                     // A node matches when its frequency lies within 3% of the target. For example,
                     // a 700 Hz target accepts nodes from about 680 to 721 Hz.
-                    if (diff < 0.03f)
+                    if (diff < Constants.KPercentErrorAllowedOfHarmonics)
                     {
                         // A node replaces the stored one for harmonic i unless the stored one has
                         // a strictly smaller ratio error. On a tie, the later node wins.

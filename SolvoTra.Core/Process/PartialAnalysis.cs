@@ -103,7 +103,7 @@ namespace SolvoTra.Core.Process
             workDetails.WindowSize = PartialDocument.WindowSize;
             // The hop is 1/32 of the window; for example 8192 gives a 256-sample hop.
             workDetails.HopSize = PartialDocument.WindowSize / 32;
-            workDetails.CutoffFrequency = 2500f;
+            workDetails.CutoffFrequency = Constants.KMaxAnalysisFreq;
             workDetails.MagnitudeThreshold = 1f;
             workDetails.MaxFreqChange = 10f;
             workDetails.OnUpdate += details_OnUpdate;

@@ -129,8 +129,8 @@ namespace SolvoTra.Core.Process
 
 			// The 20 samples before the grain start are stretched by pitch to form the lead-in;
 			// StartIndex must be at least that many samples.
-			samplesToExport = (int)Math.Round(pitch * 20, MidpointRounding.AwayFromZero);
-			WritePitchAdjusted(inWaveData, grainResult.Grain.StartIndex - 20, 20, samplesToExport, out crossFadeInPortion);
+			samplesToExport = (int)Math.Round(pitch * Constants.KCrossfadeSamples, MidpointRounding.AwayFromZero);
+			WritePitchAdjusted(inWaveData, grainResult.Grain.StartIndex - Constants.KCrossfadeSamples, Constants.KCrossfadeSamples, samplesToExport, out crossFadeInPortion);
 		}
 	}
 }

@@ -174,11 +174,11 @@ namespace SolvoTra.Core.Secure
 			StringBuilder builder = new StringBuilder();
 			// The cache key covers the coherency settings, so changing them discards grains
 			// resampled under the old ones.
-			builder.Append(2).Append(":").Append(Ramp.Options.CoherancyEnabled.ToString())
+			builder.Append(Constants.RampCacheVersion).Append(":").Append(Ramp.Options.CoherancyEnabled.ToString())
 				.Append(":")
 				.Append(Ramp.Options.CoherencyFactor)
 				.Append(":")
-				.Append(100);
+				.Append(Constants.kDefaultCoherencyHarmonic);
 			
 			int currentHash = (int) Obfuscation.HashFromString(builder.ToString());
 			
@@ -216,7 +216,7 @@ namespace SolvoTra.Core.Secure
                     {
                         var subWaveData = Core.Wave.WaveData.Subset(Ramp.WaveData, grain.Grain.StartIndex, grain.Grain.StartIndex + grain.Grain.Size);
 
-                        SpectralReconstruction.Reconstruct(subWaveData, ref complexArray, properties.WindowSize, 100, Ramp.Options.CoherencyFactor, properties.SamplingRate, internalSamples, out waveData);
+                        SpectralReconstruction.Reconstruct(subWaveData, ref complexArray, properties.WindowSize, Constants.kDefaultCoherencyHarmonic, Ramp.Options.CoherencyFactor, properties.SamplingRate, internalSamples, out waveData);
                     }
                     else
                     {

@@ -22,7 +22,7 @@ namespace SolvoTra.Core.Secure
             return new CreateProperties
             {
                 MetaDataOnly = false,
-                SamplingRate = 44100,
+                SamplingRate = Constants.KDefaultSamplingRate,
                 WindowSize = (int)Constants.KDefaultWindowSize,
                 QualityFactor = 10f,
             };
