@@ -74,7 +74,7 @@ namespace SolvoTra.Core
 
         public const int KNumberOfWaveformSamples = 700;
         
-        public const string KPitchRemapperSuffix = "REMAPPED_";
+        public const string KPitchRemapperPrefix = "REMAPPED_";
 
         public const string KToolsideModelExtension = ".Model";
 

@@ -320,7 +320,7 @@ namespace SolvoTra.Core.Process
 				{
 					// remapFolder is joined by plain concatenation, so it must end with a path
 					// separator.
-					var filename = remapFolder + Constants.KPitchRemapperSuffix + ramp.Name + ".wav";
+					var filename = remapFolder + Constants.KPitchRemapperPrefix + ramp.Name + ".wav";
 					var waveFile = WaveFile.CreateWave(wave);
 					waveFile.WriteWaveFile(filename);
 				}
