@@ -11,7 +11,7 @@ namespace SolvoTra.Core
     {
         public SpectralDecompSettings()
         {
-            WindowSize = (int)Constants.KDefaultWindowSize;
+            WindowSize = Constants.KDefaultWindowSize;
             FrequencyHop = 5;
             Normalized = true;
         }

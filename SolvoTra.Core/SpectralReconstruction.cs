@@ -135,20 +135,20 @@ namespace SolvoTra.Core
             for (int i = 0; i < currentHarmonics.Length; i++)
             {
                 var mag = currentHarmonics[i].GetMagnitude();
-                var phase = (float)currentHarmonics[i].GetPhase();
+                var phase = currentHarmonics[i].GetPhase();
 
                 var magLast = previousHarmonics[i].GetMagnitude();
-                var phaseLast = (float)previousHarmonics[i].GetPhase();
+                var phaseLast = previousHarmonics[i].GetPhase();
 
                 var phaseDelta = GetPhaseDelta(phase, phaseLast);
                 var magDelta = (mag - magLast);
                 // A factor of 0 keeps the previous frame, and 1 takes the current one.
-                var magFinal = ((float)magDelta * coherancyFactor + magLast);
+                var magFinal = magDelta * coherancyFactor + magLast;
 
                 var adjusted = phaseLast + phaseDelta * coherancyFactor;
 
-                interpolatedHarmonics[i].Real = (float)magFinal * (float)Math.Cos(adjusted);
-                interpolatedHarmonics[i].Imaginary = (float)magFinal * (float)Math.Sin(adjusted);
+                interpolatedHarmonics[i].Real = magFinal * (float)Math.Cos(adjusted);
+                interpolatedHarmonics[i].Imaginary = magFinal * (float)Math.Sin(adjusted);
             }
 
             return interpolatedHarmonics;

@@ -109,10 +109,9 @@ namespace SolvoTra.Core
 
             foreach (float f in data)
             {
-                float s = (float)f;
                 // Scales -1..1 to 16-bit range; values beyond that range are clipped. Output is 2
                 // bytes per sample, little-endian.
-                short ss = (short)(Math.Max(-1f, Math.Min(1f, s)) * 32767);
+                short ss = (short)(Math.Max(-1f, Math.Min(1f, f)) * short.MaxValue);
                 b.Write(ss);
             }
 

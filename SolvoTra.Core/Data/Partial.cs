@@ -85,9 +85,9 @@ namespace SolvoTra.Core.Data
                 bw.Write(Nodes.Count);
                 foreach(var node in Nodes)
                 {
-                    bw.Write((float)node.Frequency);
-                    bw.Write((float)node.Time);
-                    bw.Write((float)node.Magnitude);
+                    bw.Write(node.Frequency);
+                    bw.Write(node.Time);
+                    bw.Write(node.Magnitude);
                 }
                 compactNodeData = ms.ToArray();
                 ms.Close();

@@ -23,7 +23,7 @@ namespace SolvoTra.Core.Secure
             {
                 MetaDataOnly = false,
                 SamplingRate = Constants.KDefaultSamplingRate,
-                WindowSize = (int)Constants.KDefaultWindowSize,
+                WindowSize = Constants.KDefaultWindowSize,
                 QualityFactor = 10f,
             };
         }

@@ -225,8 +225,7 @@ namespace SolvoTra.Core.Wave
 
             // Rewraps the same arrays to carry over the input's Name, which Construct would leave
             // as the default.
-            WaveData wd2 = new WaveData(inputWave.Name, (float[][])wd, inputWave.SampleRate);
-            return wd2;
+            return new WaveData(inputWave.Name, wd, inputWave.SampleRate);
         }
 
 
