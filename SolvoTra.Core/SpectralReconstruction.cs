@@ -8,12 +8,12 @@ namespace SolvoTra.Core
 {
     static class SpectralReconstruction
     {
-        public static void Reconstruct(WaveData inWaveData, ref Complex[][] inPreviousHarmonicNodes, int windowSize, int coherancyHarmonc, float coherancyFactor, int outSampleRate, int samplesToExport, out WaveData outWavData)
+        public static void Reconstruct(WaveData inWaveData, ref Complex[][] inPreviousHarmonicNodes, int windowSize, int coherencyHarmonic, float coherencyFactor, int outSampleRate, int samplesToExport, out WaveData outWavData)
         {
             // The harmonic cut-off is capped at half the window, which is the length of the
             // spectrum.
-            if (coherancyHarmonc > (windowSize / 2))
-                coherancyHarmonc = windowSize / 2;
+            if (coherencyHarmonic > (windowSize / 2))
+                coherencyHarmonic = windowSize / 2;
 
             Complex[][] harmonicNodes = new Complex[inWaveData.Channels][];
             float[][] outWavDatas = new float[inWaveData.Channels][];
@@ -38,14 +38,14 @@ namespace SolvoTra.Core
                 var backup = complex.Clone() as Complex[];
 
                 // Set phase top
-                for (int c = 0; c < coherancyHarmonc; c++)
+                for (int c = 0; c < coherencyHarmonic; c++)
                 {
                     phaseOnly[c].Imaginary = 0;
                     phaseOnly[c].Real = 0;
                 }
 
                 // Set harmonics not below
-                for (int c = coherancyHarmonc; c < windowSize / 2; c++)
+                for (int c = coherencyHarmonic; c < windowSize / 2; c++)
                 {
                     backup[c].Imaginary = 0;
                     backup[c].Real = 0;
@@ -53,7 +53,7 @@ namespace SolvoTra.Core
 
                 // The lower harmonics are blended with those of the previous call, to keep phase
                 // and magnitude continuous between successive frames.
-                Complex[] currentHarmonic = ConvertHarmonicNodes(backup, lastHarmonicNodes, coherancyFactor);
+                Complex[] currentHarmonic = ConvertHarmonicNodes(backup, lastHarmonicNodes, coherencyFactor);
 
                 float[] reconstructedHarmonics;
                 FFT.Backwards(currentHarmonic, out reconstructedHarmonics, windowSize);
@@ -124,7 +124,7 @@ namespace SolvoTra.Core
             return difference;
         }
 
-        static Complex[] ConvertHarmonicNodes(Complex[] currentHarmonics, Complex[] previousHarmonics, float coherancyFactor)
+        static Complex[] ConvertHarmonicNodes(Complex[] currentHarmonics, Complex[] previousHarmonics, float coherencyFactor)
         {
             Complex[] interpolatedHarmonics = new Complex[currentHarmonics.Length];
 
@@ -143,9 +143,9 @@ namespace SolvoTra.Core
                 var phaseDelta = GetPhaseDelta(phase, phaseLast);
                 var magDelta = (mag - magLast);
                 // A factor of 0 keeps the previous frame, and 1 takes the current one.
-                var magFinal = magDelta * coherancyFactor + magLast;
+                var magFinal = magDelta * coherencyFactor + magLast;
 
-                var adjusted = phaseLast + phaseDelta * coherancyFactor;
+                var adjusted = phaseLast + phaseDelta * coherencyFactor;
 
                 interpolatedHarmonics[i].Real = magFinal * (float)Math.Cos(adjusted);
                 interpolatedHarmonics[i].Imaginary = magFinal * (float)Math.Sin(adjusted);

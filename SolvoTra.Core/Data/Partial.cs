@@ -38,7 +38,7 @@ namespace SolvoTra.Core.Data
             totalAmplitudeSum += node.Peak.GetMagnitude();
         }
 
-        public float AverageAmplitue
+        public float AverageAmplitude
         {
             get
             {

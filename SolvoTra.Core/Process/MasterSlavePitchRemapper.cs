@@ -78,7 +78,7 @@ namespace SolvoTra.Core.Process
 		/// Returns the first list whose index has not reached its Count, or -1 when all are
 		/// exhausted.
 		/// </summary>
-		private int CurrrentWorkingIndex(int[] indecies, List<List<AdjustedGrain>> grains)
+		private int CurrentWorkingIndex(int[] indecies, List<List<AdjustedGrain>> grains)
 		{
 			for (int i = 0; i < indecies.Length; i++)
 			{

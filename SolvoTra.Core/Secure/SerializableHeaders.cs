@@ -154,10 +154,10 @@ namespace SolvoTra.Core.Secure
                 var ss = new SampleSerialization();
             }
 
-            var reslut = ms.ToArray();
+            var result = ms.ToArray();
             ms.Dispose();
             writer.Close();
-            return reslut;
+            return result;
         }
     }
 

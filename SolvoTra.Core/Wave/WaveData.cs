@@ -162,14 +162,14 @@ namespace SolvoTra.Core.Wave
         /// </summary>
         /// <param name="endSensitivity">Clipping Margin of Error</param>
         /// <returns></returns>
-        public static WaveData TrimEnds(WaveData inputWave, float endSensitivity=0.03f,float startSensitivty=0.01f)
+        public static WaveData TrimEnds(WaveData inputWave, float endSensitivity=0.03f,float startSensitivity=0.01f)
         {
             // Only channel 0 decides the cut points; the same range is then copied from every
             // channel.
             int startCutoff = 0;
             int endCutoff = 0;
             for (; startCutoff < inputWave.Length && 
-                (inputWave.MultiChannelData[0][startCutoff]<=startSensitivty && inputWave.MultiChannelData[0][startCutoff]>=-startSensitivty); startCutoff++) ;
+                (inputWave.MultiChannelData[0][startCutoff]<=startSensitivity && inputWave.MultiChannelData[0][startCutoff]>=-startSensitivity); startCutoff++) ;
             // Start and end use separate thresholds, so a sample of 0.02 ends leading silence but
             // still counts as a quiet tail.
             endCutoff = inputWave.Length - 1;
