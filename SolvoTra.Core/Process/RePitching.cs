@@ -40,41 +40,40 @@ namespace SolvoTra.Core.Process
 		}
 
 		/// <summary>
-		/// Linear-interpolation resampler; output position index maps to (num - 1) * index /
+		/// Linear-interpolation resampler; output position index maps to (inputLength - 1) * index /
 		/// samplesToExport, so index + 1 never reaches past the end.
 		/// </summary>
 		public static float[] Process(float[] inWaveData, int samplesToExport)
 		{
-			int num = inWaveData.Length;
-			var numArray = new float[samplesToExport];
-			if (samplesToExport == num)
+			int inputLength = inWaveData.Length;
+			var outSamples = new float[samplesToExport];
+			if (samplesToExport == inputLength)
 			{
-				for (int index = 0; index < num; ++index)
+				for (int index = 0; index < inputLength; ++index)
 				{
-					numArray[index] = inWaveData[index];
+					outSamples[index] = inWaveData[index];
 				}
-				return numArray;
+				return outSamples;
 			}
 
 			for (int index = 0; index < samplesToExport; ++index)
 			{
-				var d1 = (double)index / (double)samplesToExport;
-				var num1 = (double)(num - 1) * d1;
-				var i = (int)num1;
-				var d2 = (double)inWaveData[i];
-				var d3 = (double)inWaveData[i + 1];
+				var fraction = (double)index / samplesToExport;
+				var position = (inputLength - 1) * fraction;
+				var i = (int)position;
+				var before = (double)inWaveData[i];
+				var after = (double)inWaveData[i + 1];
 				// IEEERemainder can give a negative result for fractions above 0.5; the shifted
 				// call turns that back into the fraction in [0, 1).
-				var y = Math.IEEERemainder(num1, 1.0);
+				var y = Math.IEEERemainder(position, 1.0);
 				if (y < 0.0)
 				{
-					y = Math.IEEERemainder(num1 - 0.5, 1.0);
+					y = Math.IEEERemainder(position - 0.5, 1.0);
 					y += 0.5;
 				}
-				var d4 = (d3 - d2) * y + d2;
-				numArray[index] = (float)d4;
+				outSamples[index] = (float)((after - before) * y + before);
 			}
-			return numArray;
+			return outSamples;
 		}
 
 		public static int ConvertSamplesToExport(int sampleRate, float frequency)
