@@ -28,8 +28,6 @@ namespace SolvoTra.Core
 
                 float[] resampled = RePitching.Process(waveMono, windowSize);
 
-                var hz = (float)windowSize / (float)waveMono.Length;
-
                 Complex[] complex;
                 if (FFT.Forward(resampled, out complex, windowSize) == false)
                     throw new Exception("Failed to analyse spectrum");
