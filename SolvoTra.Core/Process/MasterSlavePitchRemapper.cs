@@ -78,7 +78,7 @@ namespace SolvoTra.Core.Process
 		/// Returns the first list whose index has not reached its Count, or -1 when all are
 		/// exhausted.
 		/// </summary>
-		private int CurrrentWorkingIndex(int[] indecies, List<List<AdjustedGrain>> grains)
+		private int CurrentWorkingIndex(int[] indecies, List<List<AdjustedGrain>> grains)
 		{
 			for (int i = 0; i < indecies.Length; i++)
 			{
@@ -320,7 +320,7 @@ namespace SolvoTra.Core.Process
 				{
 					// remapFolder is joined by plain concatenation, so it must end with a path
 					// separator.
-					var filename = remapFolder + "REMAPPED_" + ramp.Name + ".wav";
+					var filename = remapFolder + Constants.KPitchRemapperPrefix + ramp.Name + ".wav";
 					var waveFile = WaveFile.CreateWave(wave);
 					waveFile.WriteWaveFile(filename);
 				}
