@@ -138,14 +138,14 @@ namespace SolvoTra
             PartialDisplay.RePaint(eUpdateLayer.HarmonicSelection);
         }
 
-        public void ShiftFundamental(int i)
+        public void ShiftFundamental(int direction)
         {
             float freq = PartialDocument.Harmonics.Fundamental;
-            if (i == 1)
+            if (direction == 1)
             {
                 freq *= 2;
             }
-            else if (i == -1)
+            else if (direction == -1)
             {
                 freq /= 2;
             }

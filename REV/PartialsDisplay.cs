@@ -119,7 +119,7 @@ namespace SolvoTra
                 contrast = Settings.Contrast;
             }
             NotificationManager.RegisterInterest<object, StartTagging>(OnStartTagging);
-            NotificationManager.RegisterInterest<object, ChangeContrast>(OnChangeContract);
+            NotificationManager.RegisterInterest<object, ChangeContrast>(OnChangeContrast);
             NotificationManager.RegisterInterest<object, SetMarkerLocation>(OnSetMarkerLocation);
             NotificationManager.RegisterInterest<object, SetScrubLocation>(OnSetScrubLocation);
             NotificationManager.RegisterInterest<object, GrainPlayersPositionChanged>(OnGrainPlayersPositionChanged);
@@ -189,7 +189,7 @@ namespace SolvoTra
             }
         }
 
-        private void OnChangeContract(object sender, ChangeContrast message)
+        private void OnChangeContrast(object sender, ChangeContrast message)
         {
             contrast = message.Contrast;
             RePaint(eUpdateLayer.TonalPartials);

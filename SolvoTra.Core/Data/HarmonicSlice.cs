@@ -43,16 +43,16 @@ namespace SolvoTra.Core.Data
             }
         }
 
-        public void ShiftFundamental(int i)
+        public void ShiftFundamental(int direction)
         {
             var newMap = new Dictionary<int, HarmonicNode>();
             foreach (var harmonic in Harmony)
             {
-                if (i == -1)
+                if (direction == -1)
                 {
                     newMap[harmonic.Key * 2] = harmonic.Value;
                 }
-                else if (i == 1 && harmonic.Key % 2 == 0)
+                else if (direction == 1 && harmonic.Key % 2 == 0)
                     newMap[harmonic.Key / 2] = harmonic.Value;
             }
             Harmony = newMap;
