@@ -96,7 +96,7 @@ namespace REV.Utility
                 try
                 {
                     // A missing "command" token and an unknown name both end up as
-                    // ArgumenetException.
+                    // CommandLineArgumentException.
                     var appName = tokens["command"];
                     app = Unity.UnityContainer.Resolve<ICommandLineApplication>(appName);
                 }
@@ -104,7 +104,7 @@ namespace REV.Utility
                 {
                     // Any resolve failure is reported only as an invalid command and logged at
                     // debug level, with no inner exception kept.
-                    throw new ArgumenetException("invalid input command");
+                    throw new CommandLineArgumentException("invalid input command");
                 }
 
                 // A failure inside a command is logged here and still leads to exit code 0, and
@@ -118,7 +118,7 @@ namespace REV.Utility
                     Logger.ErrorException("Failed to run command.", ex);
                 }
             }
-            catch (ArgumenetException argumentException)
+            catch (CommandLineArgumentException argumentException)
             {
                 Logger.Debug(argumentException.Message);
                 return 1;
@@ -145,7 +145,7 @@ namespace REV.Utility
         /// <returns>
         /// Dictionary of command tokens from the command line.
         /// </returns>
-        /// <exception cref="ArgumenetException">
+        /// <exception cref="CommandLineArgumentException">
         /// Poorly formatted input commands
         /// </exception>
         private static Dictionary<string, string> ParseArguments(string[] args)
@@ -161,7 +161,7 @@ namespace REV.Utility
 
                 // With no arguments the usage text is carried as the exception message and then
                 // logged at debug level.
-                throw new ArgumenetException(instructions);
+                throw new CommandLineArgumentException(instructions);
             }
 
             Dictionary<string, string> tokens = new Dictionary<string, string>();

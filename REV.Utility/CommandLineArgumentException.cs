@@ -5,15 +5,15 @@ namespace REV.Utility
     /// <summary>
     /// Exception raised for invalid command line input.
     /// </summary>
-    public class ArgumenetException : Exception
+    public class CommandLineArgumentException : Exception
     {
         #region Constructors
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ArgumenetException"/> class.
+        /// Initializes a new instance of the <see cref="CommandLineArgumentException"/> class.
         /// </summary>
         /// <param name="msg">The error message.</param>
-        public ArgumenetException(string msg)
+        public CommandLineArgumentException(string msg)
             : base(msg)
         {
         }
