@@ -22,7 +22,7 @@ namespace REV.Utility
                 Logger.Error("No 'file' token for an input partial file.");
                 return 1;
             }
-            string file = (String)tokens["file"];
+            string file = tokens["file"];
             if (!System.IO.File.Exists(file))
             {
                 Logger.Error("file " + file + " does not exist");
