@@ -63,7 +63,7 @@ namespace REV.Utility
 
             // The last 60 samples are left out here and filled by the crossfade loop below, so a
             // grain must be longer than 60 samples or the crossfade positions go negative.
-            for (var index = 0; index < size - 60; index++)
+            for (var index = 0; index < size - kCrossFade; index++)
             {
                 var noiseSample = noise[index];
                 var fundamentalSample = fundamental[index];
@@ -84,13 +84,13 @@ namespace REV.Utility
             var targetFundamental = RePitching.Process(this.EngineContent[this.fundamentalId].Fundamental, size);
             var targetNoise = RePitching.Process(this.EngineContent[this.noiseId].Noise, size);
 
-            for (var index = 0; index < 60; index++)
+            for (var index = 0; index < kCrossFade; index++)
             {
-                var position = size - 60 + index;
+                var position = size - kCrossFade + index;
 
                 // The factor rises from 0 to 59/60 and never reaches 1, so the last sample still
                 // carries a small share of the current grain.
-                var factor = index / 60.0f;
+                var factor = (float)index / kCrossFade;
 
                 var noiseSample = RePitching.LinearCrossfade(noise[position], targetNoise[position], factor);
                 var fundamentalSample = RePitching.LinearCrossfade(
