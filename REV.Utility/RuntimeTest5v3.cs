@@ -135,7 +135,7 @@ namespace REV.Utility
                 // downsample to window size
                 var slice = RePitching.Process(data, this.WindowSize);
                 // This ratio is computed but not used after this point.
-                float ratio = (float)this.WindowSize / (float)data.Length;
+                float ratio = (float)this.WindowSize / data.Length;
 
                 Complex[] spectrum;
                 if (!FFT.Forward(slice, out spectrum, this.WindowSize))
@@ -145,8 +145,8 @@ namespace REV.Utility
 
                 // The spectral interval uses the original grain length while the start frequency
                 // uses the window size; both describe bin spacing at different resolutions.
-                float spectralInterval = (float)this.SampleRate / (float)data.Length;
-                float startFreqency = (float)this.SampleRate / (float)this.WindowSize;
+                float spectralInterval = this.SampleRate / data.Length;
+                float startFrequency = this.SampleRate / this.WindowSize;
 
                 var solePartial = spectrum.Clone() as SolvoTra.Managed.Complex[];
                 var leftoverHarmonics = spectrum.Clone() as SolvoTra.Managed.Complex[];
@@ -301,9 +301,9 @@ namespace REV.Utility
             for (int i = 0; i < currentHarmonics.Length; i++)
             {
                 float currentMagnitude = currentHarmonics[i].GetMagnitude();
-                float currentPhase = (float)currentHarmonics[i].GetPhase();
+                float currentPhase = currentHarmonics[i].GetPhase();
                 float previousMagnitude = previousHarmonics[i].GetMagnitude();
-                float previousPhase = (float)previousHarmonics[i].GetPhase();
+                float previousPhase = previousHarmonics[i].GetPhase();
                 float phaseDelta = this.GetPhaseDelta(currentPhase, previousPhase);
 
                 // Magnitude moves 30% of the way toward the current value; from 1.0 toward 2.0 it
@@ -313,8 +313,8 @@ namespace REV.Utility
                 // by about 0.055 rather than forward by 1.83.
                 float phase = previousPhase + (phaseDelta * kPhaseSlewRate);
 
-                outputHarmonics[i].Real = (float)magnitude * (float)System.Math.Cos((double)phase);
-                outputHarmonics[i].Imaginary = (float)magnitude * (float)System.Math.Sin((double)phase);
+                outputHarmonics[i].Real = magnitude * (float)System.Math.Cos(phase);
+                outputHarmonics[i].Imaginary = magnitude * (float)System.Math.Sin(phase);
             }
 
             return outputHarmonics;
