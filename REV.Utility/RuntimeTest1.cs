@@ -327,15 +327,15 @@ namespace REV.Utility
         waveSegment[i] = resampledNoise[i];
       }
 
-      var fundamentalProgress = fundamental.Grain.SizeFrequency;
-      var nextFundamentalProgress = GetNextFrequency(fundamentalProgress, TargetFrequency);
-      var nextFundamentalId = IndexOfFrequency(nextFundamentalProgress);
+      var fundamentalFrequency = fundamental.Grain.SizeFrequency;
+      var nextFundamentalFrequency = GetNextFrequency(fundamentalFrequency, TargetFrequency);
+      var nextFundamentalId = IndexOfFrequency(nextFundamentalFrequency);
       var nextNoiseId = getNextRandom(noiseId, nextFundamentalId, kRange);
 
-      var nextFundamentalNoise = EngineContent[nextFundamentalId].Fundamental;
+      var nextFundamental = EngineContent[nextFundamentalId].Fundamental;
       var nextNoise = EngineContent[nextNoiseId].Noise;
 
-      nextFundamentalNoise = RePitching.Process(nextFundamentalNoise, fundamental.Fundamental.Length);
+      nextFundamental = RePitching.Process(nextFundamental, fundamental.Fundamental.Length);
       nextNoise = RePitching.Process(nextNoise, fundamental.Fundamental.Length);
 
       // A grain shorter than kCrossFade samples is blended over its whole length.
