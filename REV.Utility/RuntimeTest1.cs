@@ -348,13 +348,10 @@ namespace REV.Utility
         var invProgress = 1 - progress;
 
 
-        var fundPart = progress;
-        var noisePart = invProgress;
+        var noisePart = resampledNoise[startIndex + i] * invProgress;
+        var nextNoisePart = nextNoise[startIndex + i] * progress;
 
-        var partial = resampledNoise[startIndex + i] * noisePart;
-        var nextNoisePart = nextNoise[startIndex + i] * fundPart;
-
-        waveSegment[startIndex + i] = partial + nextNoisePart;
+        waveSegment[startIndex + i] = noisePart + nextNoisePart;
       }
 
       fundamentalId = nextFundamentalId;
