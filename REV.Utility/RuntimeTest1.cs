@@ -120,7 +120,7 @@ namespace REV.Utility
 
         // One grain is taken as one period, so its length sets the pitch; for example 441 samples
         // at 44100 Hz is 100 Hz.
-        var grainFrequency = (float)SampleRate / pattern.Length;
+        var grainFrequency = SampleRate / pattern.Length;
 
         // The grain is repeated to fill the whole window so that the FFT sees a periodic signal; a
         // grain longer than the window is cut off.
@@ -282,7 +282,7 @@ namespace REV.Utility
       pattern.AddRange(firstFundamental);
       sampleCount = firstFundamental.Length;
 
-      float currentTime = sampleCount / (float)SampleRate;
+      float currentTime = sampleCount / SampleRate;
 
       float frequency;
       // Each call is given the length of the last segment in seconds, so the clock runs in step
@@ -295,7 +295,7 @@ namespace REV.Utility
         pattern.AddRange(currentFundamental);
         sampleCount = currentFundamental.Length;
 
-        currentTime = sampleCount / (float)SampleRate;
+        currentTime = sampleCount / SampleRate;
       }
 
       return pattern.ToArray();
@@ -424,7 +424,7 @@ namespace REV.Utility
       var frequency = 100f;
       // Number of cycles in one window; for example 2048 samples at 44100 Hz with 100 Hz gives
       // about 4.64.
-      var normalisedFrequency = WindowSize / ((float)SampleRate / frequency);
+      var normalisedFrequency = WindowSize / (SampleRate / frequency);
       for (int i = 0; i < WindowSize; i++)
       {
         var progress = i / (double)WindowSize;

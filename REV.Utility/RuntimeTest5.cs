@@ -30,7 +30,7 @@ namespace REV.Utility
 
       // id starts at the same offset so that the file names match the grains' index in the ramp.
       var testGrains = PartialDoc.Ramp.Grains.Skip(230).Take(50).ToArray();
-      var previousHarmonics = (List<HarmonicNode>)null;
+      List<HarmonicNode> previousHarmonics = null;
 
       int id = 230;
       foreach (var grain in testGrains)
@@ -40,7 +40,7 @@ namespace REV.Utility
         var baseFileName = Path.Combine(Path.GetDirectoryName(PartialDoc.FileName), Path.GetFileNameWithoutExtension(PartialDoc.FileName),
           Path.GetFileNameWithoutExtension(PartialDoc.FileName) + string.Format("-{0:D3}", id));
 
-        var grainFrequency = (float)SampleRate / pattern.Length;
+        var grainFrequency = SampleRate / pattern.Length;
 
         var paddedPattern = new float[WindowSize];
         for (int i = 0; i < WindowSize; i++)
