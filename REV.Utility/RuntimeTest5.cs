@@ -181,17 +181,17 @@ namespace REV.Utility
 
       // Rounds each frequency to a whole number of cycles per grain, so the rebuilt wave loops
       // without a jump.
-      var hzPerSample = SampleRate / (float)size;
+      var grainFrequency = SampleRate / size;
 
       foreach (var node in nodes)
       {
-        var phase = Math.Round(node.Frequency / hzPerSample);
+        var cycles = Math.Round(node.Frequency / grainFrequency);
         for (int i = 0; i < size; i++)
         {
           var progress = i / (double)size;
           // Magnitude / WindowSize scales the FFT amplitude back to sample level, then VolumeScale
           // applies gain.
-          wave[i] = wave[i] + VolumeScale * (node.Magnitude / WindowSize) * (float)Math.Cos(node.Phase + progress * (Math.PI * 2) * phase - Math.PI / 4);
+          wave[i] = wave[i] + VolumeScale * (node.Magnitude / WindowSize) * (float)Math.Cos(node.Phase + progress * (Math.PI * 2) * cycles - Math.PI / 4);
         }
       }
 
