@@ -23,8 +23,8 @@ namespace REV.Utility
     {
       // Eases towards the target a fifth at a time, so the pitch follows the curve smoothly.
       CurrentFrequency = GetNextFrequency(CurrentFrequency, TargetFrequency);
-      int tarId = IndexOfFrequency(CurrentFrequency);
-      fundamentalId = getNextRandom(fundamentalId, tarId, kRange);
+      int targetId = IndexOfFrequency(CurrentFrequency);
+      fundamentalId = getNextRandom(fundamentalId, targetId, kRange);
 
       var fundamental = EngineContent[fundamentalId];
       // Segment length is one period at the current pitch; for example 44100 / 35 = 1260 samples.
@@ -32,15 +32,14 @@ namespace REV.Utility
       var fundResampled = RePitching.Process(fundamental.Fundamental, numSamples);
 
       // Noise and fundamental are picked independently around the same centre.
-      noiseId = getNextRandom(noiseId, tarId , kRange);
+      noiseId = getNextRandom(noiseId, targetId, kRange);
       var pickedNoise = EngineContent[noiseId].Noise;
       var resampledNoise = RePitching.Process(pickedNoise, numSamples);
 
       float[] waveSegment = new float[numSamples];
       for (int i = 0; i < numSamples; i++)
       {
-        var noise = resampledNoise[i];
-        waveSegment[i] = fundResampled[i] + noise;
+        waveSegment[i] = fundResampled[i] + resampledNoise[i];
       }
       return waveSegment;
     }
