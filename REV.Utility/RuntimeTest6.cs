@@ -25,8 +25,8 @@ namespace REV.Utility
             // The first line of the resource is skipped as a header.
             tReader.ReadLine();
 
-            var timeRegex = ".*,\\s.*,\\s(?<freq>.*)";
-            var regex = new System.Text.RegularExpressions.Regex(timeRegex);
+            var frequencyPattern = ".*,\\s.*,\\s(?<freq>.*)";
+            var regex = new System.Text.RegularExpressions.Regex(frequencyPattern);
 
             var time = 0.0f;
             while (tReader.Peek() != -1)
@@ -37,8 +37,8 @@ namespace REV.Utility
                 // this test and then fails in float.Parse.
                 if (match.Groups.Count > 1)
                 {
-                    var rpm = float.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-                    this.TimeLapse.Add(new System.Tuple<float, float>(time, rpm));
+                    var frequency = float.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    this.TimeLapse.Add(new System.Tuple<float, float>(time, frequency));
                     // Each row is taken as a fixed 45 ms step, whatever times the file itself
                     // holds.
                     time += 0.045f;
