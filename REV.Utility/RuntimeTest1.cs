@@ -470,7 +470,7 @@ namespace REV.Utility
       Console.WriteLine("Phase: " + phase);
 
       var frequency = 800f;
-      var normalisedFrequency = WindowSize / (44100f / frequency);
+      var normalisedFrequency = WindowSize / (Constants.KDefaultSamplingRate / frequency);
       for (int i = 0; i < WindowSize; i++)
       {
         var progress = i / (double)WindowSize;

@@ -102,7 +102,7 @@ namespace REV.Utility
 
                 // The output is mono and always marked as 44100 Hz, whatever the sample rate of
                 // the source.
-                var waveFile = WaveFile.CreateWave(new WaveData(string.Empty, new[] { grain.Output }, 44100));
+                var waveFile = WaveFile.CreateWave(new WaveData(string.Empty, new[] { grain.Output }, Constants.KDefaultSamplingRate));
                 waveFile.WriteWaveFile(outputWaveFilename);
             }
 
