@@ -58,7 +58,7 @@ namespace REV.Utility
           throw new Exception("Failed to analyse spectrum");
         }
 
-        var previousHarmonicFound = 0;
+        var missedHarmonics = 0;
         var previousPeakIndex = -1;
         Complex[] fundamental = spectrum.Clone() as Complex[];
         var currentGrainFrequency = grainFrequency;
@@ -98,8 +98,8 @@ namespace REV.Utility
           // misses in all the search ends, since the counter is never reset.
           if (Math.Abs(actualPeakIndex - estimatedPeakIndex) > 2 || actualPeakIndex == previousPeakIndex)
           {
-            previousHarmonicFound++;
-            if (previousHarmonicFound > 5)
+            missedHarmonics++;
+            if (missedHarmonics > 5)
             {
               break;
             }
