@@ -115,8 +115,8 @@ namespace REV.Utility
             var grains = new System.Collections.Generic.List<RuntimeTest1.EngineData>();
             // The first kNumberOfFundamentals grains of the ramp are skipped, and the counter that
             // numbers the saved files starts at that same value.
-            int eventBaseId = kNumberOfFundamentals;
-            var indexedGrains = this.PartialDoc.Ramp.Grains.Skip(eventBaseId).ToArray();
+            int grainId = kNumberOfFundamentals;
+            var indexedGrains = this.PartialDoc.Ramp.Grains.Skip(grainId).ToArray();
 
             SolvoTra.Managed.Complex[] previousHarmonics = null;
 
@@ -129,7 +129,7 @@ namespace REV.Utility
                 string fileRoot = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.PartialDoc.FileName),
                                   System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName),
                                   System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName) +
-                                  string.Format("-{0:D3}", eventBaseId));
+                                  string.Format("-{0:D3}", grainId));
                 this.SaveWaveFile(fileRoot, "Root", data);
 
                 // downsample to window size
@@ -202,7 +202,7 @@ namespace REV.Utility
 
                 grains.Add(engineData);
 
-                eventBaseId++;
+                grainId++;
 
                 previousHarmonics = outputHarmonics;
             }
