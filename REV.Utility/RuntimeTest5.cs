@@ -30,7 +30,7 @@ namespace REV.Utility
 
       // id starts at the same offset so that the file names match the grains' index in the ramp.
       var testGrains = PartialDoc.Ramp.Grains.Skip(230).Take(50).ToArray();
-      var previousHarmonics = (List<HarmonicNode>)null;
+      List<HarmonicNode> previousHarmonics = null;
 
       int id = 230;
       foreach (var grain in testGrains)
@@ -40,7 +40,7 @@ namespace REV.Utility
         var baseFileName = Path.Combine(Path.GetDirectoryName(PartialDoc.FileName), Path.GetFileNameWithoutExtension(PartialDoc.FileName),
           Path.GetFileNameWithoutExtension(PartialDoc.FileName) + string.Format("-{0:D3}", id));
 
-        var grainFrequency = (float)SampleRate / pattern.Length;
+        var grainFrequency = SampleRate / pattern.Length;
 
         var paddedPattern = new float[WindowSize];
         for (int i = 0; i < WindowSize; i++)
@@ -58,7 +58,7 @@ namespace REV.Utility
           throw new Exception("Failed to analyse spectrum");
         }
 
-        var previousHarmonicFound = 0;
+        var missedHarmonics = 0;
         var previousPeakIndex = -1;
         Complex[] fundamental = spectrum.Clone() as Complex[];
         var currentGrainFrequency = grainFrequency;
@@ -98,8 +98,8 @@ namespace REV.Utility
           // misses in all the search ends, since the counter is never reset.
           if (Math.Abs(actualPeakIndex - estimatedPeakIndex) > 2 || actualPeakIndex == previousPeakIndex)
           {
-            previousHarmonicFound++;
-            if (previousHarmonicFound > 5)
+            missedHarmonics++;
+            if (missedHarmonics > 5)
             {
               break;
             }
@@ -181,17 +181,17 @@ namespace REV.Utility
 
       // Rounds each frequency to a whole number of cycles per grain, so the rebuilt wave loops
       // without a jump.
-      var hzPerSample = SampleRate / (float)size;
+      var grainFrequency = SampleRate / size;
 
       foreach (var node in nodes)
       {
-        var phase = Math.Round(node.Frequency / hzPerSample);
+        var cycles = Math.Round(node.Frequency / grainFrequency);
         for (int i = 0; i < size; i++)
         {
           var progress = i / (double)size;
           // Magnitude / WindowSize scales the FFT amplitude back to sample level, then VolumeScale
           // applies gain.
-          wave[i] = wave[i] + VolumeScale * (node.Magnitude / WindowSize) * (float)Math.Cos(node.Phase + progress * (Math.PI * 2) * phase - Math.PI / 4);
+          wave[i] = wave[i] + VolumeScale * (node.Magnitude / WindowSize) * (float)Math.Cos(node.Phase + progress * (Math.PI * 2) * cycles - Math.PI / 4);
         }
       }
 

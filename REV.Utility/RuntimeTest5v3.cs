@@ -63,7 +63,7 @@ namespace REV.Utility
 
             // The last 60 samples are left out here and filled by the crossfade loop below, so a
             // grain must be longer than 60 samples or the crossfade positions go negative.
-            for (var index = 0; index < size - 60; index++)
+            for (var index = 0; index < size - kCrossFade; index++)
             {
                 var noiseSample = noise[index];
                 var fundamentalSample = fundamental[index];
@@ -84,13 +84,13 @@ namespace REV.Utility
             var targetFundamental = RePitching.Process(this.EngineContent[this.fundamentalId].Fundamental, size);
             var targetNoise = RePitching.Process(this.EngineContent[this.noiseId].Noise, size);
 
-            for (var index = 0; index < 60; index++)
+            for (var index = 0; index < kCrossFade; index++)
             {
-                var position = size - 60 + index;
+                var position = size - kCrossFade + index;
 
                 // The factor rises from 0 to 59/60 and never reaches 1, so the last sample still
                 // carries a small share of the current grain.
-                var factor = index / 60.0f;
+                var factor = (float)index / kCrossFade;
 
                 var noiseSample = RePitching.LinearCrossfade(noise[position], targetNoise[position], factor);
                 var fundamentalSample = RePitching.LinearCrossfade(
@@ -115,8 +115,8 @@ namespace REV.Utility
             var grains = new System.Collections.Generic.List<RuntimeTest1.EngineData>();
             // The first kNumberOfFundamentals grains of the ramp are skipped, and the counter that
             // numbers the saved files starts at that same value.
-            int eventBaseId = kNumberOfFundamentals;
-            var indexedGrains = this.PartialDoc.Ramp.Grains.Skip(eventBaseId).ToArray();
+            int grainId = kNumberOfFundamentals;
+            var indexedGrains = this.PartialDoc.Ramp.Grains.Skip(grainId).ToArray();
 
             SolvoTra.Managed.Complex[] previousHarmonics = null;
 
@@ -129,13 +129,13 @@ namespace REV.Utility
                 string fileRoot = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.PartialDoc.FileName),
                                   System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName),
                                   System.IO.Path.GetFileNameWithoutExtension(this.PartialDoc.FileName) +
-                                  string.Format("-{0:D3}", eventBaseId));
+                                  string.Format("-{0:D3}", grainId));
                 this.SaveWaveFile(fileRoot, "Root", data);
 
                 // downsample to window size
                 var slice = RePitching.Process(data, this.WindowSize);
                 // This ratio is computed but not used after this point.
-                float ratio = (float)this.WindowSize / (float)data.Length;
+                float ratio = (float)this.WindowSize / data.Length;
 
                 Complex[] spectrum;
                 if (!FFT.Forward(slice, out spectrum, this.WindowSize))
@@ -145,8 +145,8 @@ namespace REV.Utility
 
                 // The spectral interval uses the original grain length while the start frequency
                 // uses the window size; both describe bin spacing at different resolutions.
-                float spectralInterval = (float)this.SampleRate / (float)data.Length;
-                float startFreqency = (float)this.SampleRate / (float)this.WindowSize;
+                float spectralInterval = this.SampleRate / data.Length;
+                float startFrequency = this.SampleRate / this.WindowSize;
 
                 var solePartial = spectrum.Clone() as SolvoTra.Managed.Complex[];
                 var leftoverHarmonics = spectrum.Clone() as SolvoTra.Managed.Complex[];
@@ -202,7 +202,7 @@ namespace REV.Utility
 
                 grains.Add(engineData);
 
-                eventBaseId++;
+                grainId++;
 
                 previousHarmonics = outputHarmonics;
             }
@@ -301,9 +301,9 @@ namespace REV.Utility
             for (int i = 0; i < currentHarmonics.Length; i++)
             {
                 float currentMagnitude = currentHarmonics[i].GetMagnitude();
-                float currentPhase = (float)currentHarmonics[i].GetPhase();
+                float currentPhase = currentHarmonics[i].GetPhase();
                 float previousMagnitude = previousHarmonics[i].GetMagnitude();
-                float previousPhase = (float)previousHarmonics[i].GetPhase();
+                float previousPhase = previousHarmonics[i].GetPhase();
                 float phaseDelta = this.GetPhaseDelta(currentPhase, previousPhase);
 
                 // Magnitude moves 30% of the way toward the current value; from 1.0 toward 2.0 it
@@ -313,8 +313,8 @@ namespace REV.Utility
                 // by about 0.055 rather than forward by 1.83.
                 float phase = previousPhase + (phaseDelta * kPhaseSlewRate);
 
-                outputHarmonics[i].Real = (float)magnitude * (float)System.Math.Cos((double)phase);
-                outputHarmonics[i].Imaginary = (float)magnitude * (float)System.Math.Sin((double)phase);
+                outputHarmonics[i].Real = magnitude * (float)System.Math.Cos(phase);
+                outputHarmonics[i].Imaginary = magnitude * (float)System.Math.Sin(phase);
             }
 
             return outputHarmonics;
